@@ -1,0 +1,21 @@
+using DevExpress.Web;
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using DevExpress.Web.Data;
+using Microsoft.AspNet.Identity.Owin;
+using Owin;
+using Microsoft.Owin.Security;
+using Microsoft.Owin.Security.Cookies;
+
+public partial class LightMaster : System.Web.UI.MasterPage
+{
+    /// <summary>
+    /// Empty handler; this master adds no menu or permission logic.
+    /// </summary>
+    protected void Page_Load(object sender, EventArgs e)
+    {
+
+    }
+
+}

@@ -1,0 +1,13 @@
+using System.Web.UI;
+using DevExpress.Web;
+using Microsoft.AspNet.Identity.Owin;
+using Microsoft.Owin;
+using Microsoft.Owin.Security;
+using Microsoft.Owin.Security.Cookies;
+using Owin;
+using DB;
+using mohaseb;
+
+public partial class ResetPasswordConfirmation : System.Web.UI.Page
+{
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using DevExpress.Web;
+using Microsoft.Office.Interop.Excel;
+using System.IO;
+
+public partial class userControls_excel_import_account : mohaseb.ControlBase
+{
+    string comp_id = "0";
+    string user_id = "1";
+
+    const string UploadDirectory = "~/UploadFiles/";
+    protected void Page_Load(object sender, EventArgs e)
+
+    {
+        
+        reset_sessions_info();
+        comp_id = Session["comp_id"].ToString();
+        user_id = Session["user_id"].ToString();
+        
+            
+        if(!IsPostBack)
+        {
+            reset_sessions_info();
+            comp_id = Session["comp_id"].ToString();
+            user_id = Session["user_id"].ToString();
+            create_table();
+            ASPxGridView1.DataBind();
+            ASPxGridView1.ClientVisible = false;
+        }
+       
+        
+
+    }
+
+
+    private void create_table()
+    {
+        DB.fun d = define_db();
+        string sq = "create table if not exists excel_log(id serial,f1 text,f2 text,f3 text,f4 text,f5 text,f6 text,f7 text,f8 text,user_id integer,error text)";
+        string sq2 = "delete from excel_log where user_id="+user_id;
+        d.ExecuteTransaction(new string[] { sq,sq2});
+
+    }
+    protected void ASPxUploadControl2_FileUploadComplete(object sender, DevExpress.Web.FileUploadCompleteEventArgs e)
+    {
+
+        string ex = System.IO.Path.GetExtension(e.UploadedFile.FileName);
+        string pr = System.IO.Path.ChangeExtension(System.IO.Path.GetRandomFileName(), ex);
+        string path = UploadDirectory + pr;
+        string file_path = MapPath(path);
+        e.UploadedFile.SaveAs(file_path);
+        string fileName = e.UploadedFile.FileName;
+        string fileUrl = ResolveClientUrl(path);
+        long fileSizeInKilobytes = e.UploadedFile.ContentLength / 1024;
+        string fileSize = fileSizeInKilobytes.ToString() + " KB";
+
+        e.CallbackData = fileName + "|" + fileUrl + "|" + fileSize;
+
+        process_data(file_path);
+    }
+
+
+    private void process_data(string file_name)
+    {
+        reset_sessions_info();
+        comp_id = Session["comp_id"].ToString();
+        user_id = Session["user_id"].ToString();
+
+        string arBalance_file = file_name;
+        Microsoft.Office.Interop.Excel.Application ex;
+        ex = new Microsoft.Office.Interop.Excel.Application();
+        Microsoft.Office.Interop.Excel.Workbook ExcelWorkbook;
+        if (ex != null)
+        {
+            ExcelWorkbook = ex.Workbooks.Open(arBalance_file, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
+            Microsoft.Office.Interop.Excel.Worksheet ExcelWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)ExcelWorkbook.Sheets[1];
+            Microsoft.Office.Interop.Excel.Range ExcelRange = ExcelWorksheet.UsedRange;
+
+
+
+            //Get the Used Rows Count.
+            int i, j;
+            int iRowCnt = ExcelRange.Rows.Count;
+            int iColCnt = ExcelRange.Columns.Count;
+
+
+            DB.fun d = define_db();
+            d.excute_query_update_del("delete from excel_log where user_id=" + user_id);
+            for (j = 2; j <= iRowCnt; j++)
+            {
+                string[] ss = new string[7];
+                ss[3] = "0";
+                ss[4] = "0";
+                ss[6] = user_id;
+                for (i = 1; i <= iColCnt; i++)
+                {
+                    Microsoft.Office.Interop.Excel.Range range = ExcelWorksheet.Cells[j, i] as Microsoft.Office.Interop.Excel.Range;
+
+                    string excelrange1 = (range.Value == null ? "" : range.Value.ToString()).Trim();
+                    ss[i - 1] = excelrange1.Replace("'", "''");
+                }
+                string sq = "insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values('{0}',"+
+                    "'{1}','{2}','{3}','{4}','{5}',{6})";
+                string sq1 = string.Format(sq, ss[0], ss[1], ss[2], ss[3], ss[4], ss[5], ss[6]);
+
+                d.excute_query_update_del(sq1);
+
+            }
+
+            ExcelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
+            ex.Quit();
+
+        }
+      
+    }
+
+    
+
+
+
+ 
+
+
+
+    protected void ASPxGridView1_CustomCallback(object sender, DevExpress.Web.ASPxGridViewCustomCallbackEventArgs e)
+    {
+        DB.fun d = define_db();
+        if (e.Parameters.Length > 0)
+        {
+            if (e.Parameters.ToString().Equals("1"))
+            {
+                if (d.excute_query("select validate_excel_account(" + comp_id + "," + user_id + ")").Equals("0"))
+                {
+                    string error = d.excute_query(" select count(*) from excel_log where user_id=" + Session["user_id"].ToString());
+                    if (error != "0")
+                    {
+                        DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_account_tree.aspx");
+                    }
+                }
+                else
+                {
+                    ASPxGridView1.DataBind();
+                    ASPxGridView1.JSProperties["cpFailure"] = true;
+
+
+
+                }
+            }
+
+        } 
+    }
+
+    protected void ASPxButton1_Command(object sender, CommandEventArgs e)
+    {
+        Response.Redirect("~/UploadFiles/Account_Sample.xlsx");
+    }
+}
