@@ -4,9 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web.Data;
 using Microsoft.AspNet.Identity.Owin;
-using Owin;
 using Microsoft.Owin.Security;
-using Microsoft.Owin.Security.Cookies;
 
 public partial class LightMaster2 : System.Web.UI.MasterPage
 {

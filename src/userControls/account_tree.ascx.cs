@@ -1,4 +1,5 @@
 using DevExpress.Web;
+using MenuItem = DevExpress.Web.MenuItem;
 using mohaseb;
 using System;
 using System.Collections;

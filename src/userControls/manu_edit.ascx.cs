@@ -13,7 +13,6 @@ using DevExpress.Web;
 using DevExpress.Web.Data;
 using DevExpress;
 using Microsoft.AspNet.Identity;
-using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin.Security;
 

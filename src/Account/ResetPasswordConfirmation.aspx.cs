@@ -3,8 +3,6 @@ using DevExpress.Web;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin;
 using Microsoft.Owin.Security;
-using Microsoft.Owin.Security.Cookies;
-using Owin;
 using DB;
 using mohaseb;
 

@@ -3,9 +3,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
+using MenuItem = DevExpress.Web.MenuItem;
 using System.Web.UI.HtmlControls;
 using DevExpress.Web.Data;
-using DevExpress.Web.Internal;
 
 
 public partial class userControls_adj_list : mohaseb.ControlBase

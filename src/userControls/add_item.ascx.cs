@@ -1,0 +1,5 @@
+using System;
+
+public partial class userControls_add_item : mohaseb.ControlBase
+{
+}
