@@ -9,6 +9,7 @@ public class Site
 {
     public const string Root = "http://127.0.0.1:8080/";
     public const string Db = "Host=127.0.0.1;Database=mohaseb;Username=mohaseb;Password=mohaseb";
+    public static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
     public readonly HttpClient Http;
     public HttpResponseMessage Last;
     public string Html;

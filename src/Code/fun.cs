@@ -124,9 +124,12 @@ namespace DB
             catch (Exception ex) { log_error(ex, current); return 0; }
         }
 
-        /// <summary>Runs each statement (a &lt;q&gt; element) of a schema file in order, each on its own.</summary>
+        static readonly object xml_lock = new object();
+
+        /// <summary>Runs each statement (a &lt;q&gt; element) of a schema file in order, each on its own, one file at a time.</summary>
         public void read_xml_file(string path)
         {
+            lock (xml_lock)
             try
             {
                 XmlDocument doc = new XmlDocument();

@@ -210,12 +210,12 @@ public class userControls_adj2_edit : mohaseb.ControlBase
                 DataTable dt5 = db5.Get_Data("select a.* from bills3 a  where  a.tr_type=42 and a.comp_id='" + comp_id + "' and a.id=" + r_id);
                 if (dt5 != null && dt5.Rows.Count > 0)
                 {
-                    br_name.Value = (int)dt5.Rows[0]["br_id1"];
+                    br_name.Value = (int)dt5.Rows[0]["br_id3"];
                     curr.Value = (int)dt5.Rows[0]["curr_id"];
                     remarks.Text = "توريد لأمر إنتاج #" + dt5.Rows[0]["bill_no2"];
                     cost2.Text = dt5.Rows[0]["cost_t"].ToString();
                     
-                    get_item_order_balance_insert(Request.QueryString["r"], dt5.Rows[0]["br_id1"].ToString(), comp_id, Session["session_id"].ToString(), user_id );
+                    get_item_order_balance_insert(Request.QueryString["r"], dt5.Rows[0]["br_id3"].ToString(), comp_id, Session["session_id"].ToString(), user_id );
                 }
                 
             }
