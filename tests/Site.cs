@@ -27,6 +27,41 @@ public class Site
 
     public string Location => Last.Headers.Location?.ToString();
 
+    /// <summary>The name of the form field whose name ends with the given control id.</summary>
+    public string Field(string id) => Regex.Match(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Groups[1].Value;
+
+    /// <summary>Posts the page's form back as a browser does: its hidden fields, then the given fields.</summary>
+    public string Post(string url, IDictionary<string, string> fields)
+    {
+        var form = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        foreach (var f in fields)
+            form[f.Key] = f.Value;
+        Last = Http.PostAsync(url, new FormUrlEncodedContent(form)).Result;
+        return Html = Last.Content.ReadAsStringAsync().Result;
+    }
+
+    public Site SignIn(string user, string password, string url = "")
+    {
+        Get("Account/Login.aspx?url=" + WebUtility.UrlEncode(url));
+        Post("Account/Login.aspx?url=" + WebUtility.UrlEncode(url), new Dictionary<string, string> {
+            [Field("UserName")] = user, [Field("Password")] = password, [Field("LogIn")] = "دخول" });
+        return this;
+    }
+
+    /// <summary>A user of company 1 who holds exactly the given (id, c_id, view) permission rows, all other rights on them.</summary>
+    public static Site As(string name, params (int id, int c_id, int view)[] rights)
+    {
+        Scalar("delete from user_priv where user_id=(select id from users where name=@p0)", name);
+        Scalar("insert into users(name,password,comp_id,br_id) values(@p0,encode(sha256(convert_to('pw','UTF8')),'hex'),1,1) on conflict (name) do nothing", name);
+        foreach (var r in rights)
+            Scalar("insert into user_priv select id,@p1,@p2,@p3,1,1,1 from users where name=@p0", name, r.id, r.c_id, r.view);
+        return new Site().SignIn(name, "pw");
+    }
+
+    public static Site Admin() => new Site().SignIn("admin", "admin");
+
     public static object Scalar(string sql, params object[] values)
     {
         using var con = new NpgsqlConnection(Db);

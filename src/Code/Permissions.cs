@@ -7,23 +7,25 @@ namespace mohaseb
     /// <summary>The signed-in user's session values and permissions, shared by PageBase, ControlBase and MasterBase.</summary>
     public static class Permissions
     {
-        /// <summary>
-        /// Fills Session user_id, comp_id, br_id and session_id for the signed-in user; an
-        /// anonymous visitor is sent to the login page.
-        /// </summary>
+        /// <summary>Fills the session for the signed-in user; an anonymous visitor is sent to the login page.</summary>
         public static void reset_sessions_info(HttpContext context)
         {
             string user_id = context.User != null && context.User.Identity.IsAuthenticated ? context.User.Identity.Name : null;
-            DataTable dt = user_id == null ? null : new DB.fun().Get_Data("select id,comp_id,br_id from users where id::text=@p0", user_id);
-            if (dt == null || dt.Rows.Count == 0)
-            {
+            if (user_id == null || !fill_session(context, user_id))
                 context.Response.Redirect("~/Account/Login.aspx?url=" + HttpUtility.UrlEncode(context.Request.Url.AbsoluteUri));
-                return;
-            }
+        }
+
+        /// <summary>Fills Session user_id, comp_id, br_id and session_id from the user's row; false when there is none.</summary>
+        public static bool fill_session(HttpContext context, string user_id)
+        {
+            DataTable dt = new DB.fun().Get_Data("select id,comp_id,br_id from users where id::text=@p0", user_id);
+            if (dt == null || dt.Rows.Count == 0)
+                return false;
             context.Session["user_id"] = dt.Rows[0]["id"].ToString();
             context.Session["comp_id"] = dt.Rows[0]["comp_id"].ToString();
             context.Session["br_id"] = dt.Rows[0]["br_id"].ToString();
             context.Session["session_id"] = context.Session.SessionID;
+            return true;
         }
 
         /// <summary>The view, add, edit and delete rights of the signed-in user on a page.</summary>

@@ -102,6 +102,13 @@ namespace DevExpress.Web
         readonly Dictionary<string, object> jsProperties = new Dictionary<string, object>();
         public Dictionary<string, object> JSProperties { get { return jsProperties; } }
 
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!ClientVisible)
+                writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+        }
+
         /// <summary>Ends the request (a postback here) with a redirect to <paramref name="url"/>.</summary>
         public static void RedirectOnCallback(string url)
         {
@@ -113,7 +120,8 @@ namespace DevExpress.Web
     public class ASPxLabel : ASPxWebControl
     {
         public ASPxLabel() : base(HtmlTextWriterTag.Span) { }
-        public string Text { get; set; }
+        public string Text { get { return (string)ViewState["Text"] ?? ""; } set { ViewState["Text"] = value; } }
+        protected override void RenderContents(HtmlTextWriter writer) { writer.Write(System.Web.HttpUtility.HtmlEncode(Text)); }
     }
 
     public class ASPxButton : ASPxWebControl
@@ -145,10 +153,26 @@ namespace DevExpress.Web
         public string TargetSelector { get; set; }
     }
 
+    /// <summary>A content area of a panel or popup: its markup's controls are its children.</summary>
+    [ParseChildren(false), PersistChildren(true)]
+    public class ContentControl : Control { }
+    public class PanelContent : ContentControl { }
+    public class PopupControlContentControl : ContentControl { }
+    public class PanelCollection : List<PanelContent> { }
+    public class ContentCollection : List<PopupControlContentControl> { }
+
     public class ASPxPanel : ASPxWebControl
     {
-        [PersistenceMode(PersistenceMode.InnerProperty), TemplateInstance(TemplateInstance.Single)]
-        public ITemplate PanelCollection { get; set; }
+        readonly PanelCollection panelCollection = new PanelCollection();
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public PanelCollection PanelCollection { get { return panelCollection; } }
+
+        protected override void OnInit(EventArgs e)
+        {
+            foreach (PanelContent content in panelCollection)
+                Controls.Add(content);
+            base.OnInit(e);
+        }
     }
 
     public class ASPxCallbackPanel : ASPxPanel
@@ -161,8 +185,16 @@ namespace DevExpress.Web
     {
         public bool ShowOnPageLoad { get; set; }
         public string HeaderText { get; set; }
-        [PersistenceMode(PersistenceMode.InnerProperty), TemplateInstance(TemplateInstance.Single)]
-        public ITemplate ContentCollection { get; set; }
+        readonly ContentCollection contentCollection = new ContentCollection();
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ContentCollection ContentCollection { get { return contentCollection; } }
+
+        protected override void OnInit(EventArgs e)
+        {
+            foreach (PopupControlContentControl content in contentCollection)
+                Controls.Add(content);
+            base.OnInit(e);
+        }
     }
 
     public class ASPxUploadControl : ASPxWebControl
