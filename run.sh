@@ -95,7 +95,12 @@ start() {
 
 stop() {
     if running "$run/nginx.pid"; then nginx -c "$run/nginx.conf" -s stop; fi
-    if running "$run/fastcgi.pid"; then kill -- -"$(cat "$run/fastcgi.pid")" 2>/dev/null || kill "$(cat "$run/fastcgi.pid")"; fi
+    if running "$run/fastcgi.pid"; then
+        pid=$(cat "$run/fastcgi.pid")
+        kill -- -"$pid" 2>/dev/null || kill "$pid"
+        for _ in $(seq 1 20); do kill -0 "$pid" 2>/dev/null || break; sleep 0.5; done
+        kill -9 -- -"$pid" 2>/dev/null || true
+    fi
     rm -f "$run/fastcgi.pid"
     if [ -f "$run/pg_started" ]; then
         pg_ctlcluster "$(pg_lsclusters -h | awk 'NR==1{print $1}')" main stop
