@@ -76,7 +76,7 @@ start() {
     dotnet build "$root/src/Web.csproj" -nologo -v q
     start_db
     if ! running "$run/fastcgi.pid"; then
-        (cd "$root/src" && MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:"$root/src" \
+        (cd "$root/src" || exit 1; MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$root/src" \
             /socket=tcp:127.0.0.1:$fcgi_port /printlog=True /loglevels=Standard \
             > "$run/fastcgi.log" 2>&1 < /dev/null & echo $! > "$run/fastcgi.pid")
     fi
@@ -97,9 +97,9 @@ stop() {
     if running "$run/nginx.pid"; then nginx -c "$run/nginx.conf" -s stop; fi
     if running "$run/fastcgi.pid"; then
         pid=$(cat "$run/fastcgi.pid")
-        kill -- -"$pid" 2>/dev/null || kill "$pid"
+        kill "$pid"
         for _ in $(seq 1 20); do kill -0 "$pid" 2>/dev/null || break; sleep 0.5; done
-        kill -9 -- -"$pid" 2>/dev/null || true
+        kill -9 "$pid" 2>/dev/null || true
     fi
     rm -f "$run/fastcgi.pid"
     if [ -f "$run/pg_started" ]; then
