@@ -16,6 +16,7 @@ install_missing() {
     command -v mcs >/dev/null || need+=(mono-mcs)
     command -v nginx >/dev/null || need+=(nginx-light)
     command -v pg_ctlcluster >/dev/null || need+=(postgresql)
+    [ -e /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] || need+=(fonts-dejavu-core)
     [ -e /usr/lib/mono/4.5/System.Web.Extensions.dll ] || need+=(libmono-system-web-extensions4.0-cil)
     [ -e /usr/lib/mono/4.5/System.Management.dll ] || need+=(libmono-system-management4.0-cil)
     [ -e /usr/lib/mono/4.5/System.Web.Services.dll ] || need+=(libmono-system-web-services4.0-cil)

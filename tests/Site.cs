@@ -42,6 +42,15 @@ public class Site
         return Html = Last.Content.ReadAsStringAsync().Result;
     }
 
+    /// <summary>A postback to the grid on the last page, as its toolbar or client object makes it, with the row the user focused.</summary>
+    public string Grid(string url, string argument, int focused = 0)
+    {
+        string grid = Regex.Match(Html, "__doPostBack\\(&#39;([^&]*ASPxGridView1)&#39;").Groups[1].Value;
+        return Post(url, new Dictionary<string, string> { ["__EVENTTARGET"] = grid, ["__EVENTARGUMENT"] = argument, [grid + "$FR"] = focused.ToString() });
+    }
+
+    public byte[] Bytes => Last.Content.ReadAsByteArrayAsync().Result;
+
     public Site SignIn(string user, string password, string url = "")
     {
         Get("Account/Login.aspx?url=" + WebUtility.UrlEncode(url));

@@ -278,10 +278,11 @@ from bills a,bill_transactions_v b,branches c where a.id=b.bill_id and (c.id=a.b
                 session["item_balance"] = dt;
         }
 
-        /// <summary>Writes the exporter's grid rows to the response as a PDF file.</summary>
+        /// <summary>Writes the exporter's grid rows to the response as a landscape PDF file named by the title.</summary>
         public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exp, string title)
         {
-            throw new NotImplementedException();
+            exp.Landscape = true;
+            exp.WritePdfToResponse(title);
         }
     }
 }

@@ -81,6 +81,7 @@ namespace DevExpress.Web
         public string FileUploadComplete { get { return this["FileUploadComplete"]; } set { this["FileUploadComplete"] = value; } }
         public string ButtonClick { get { return this["ButtonClick"]; } set { this["ButtonClick"] = value; } }
         public string Init { get { return this["Init"]; } set { this["Init"] = value; } }
+        public string RowDblClick { get { return this["RowDblClick"]; } set { this["RowDblClick"] = value; } }
         public IDictionary<string, string> Handlers { get { return handlers; } }
     }
 
@@ -107,6 +108,24 @@ namespace DevExpress.Web
             base.AddAttributesToRender(writer);
             if (!ClientVisible)
                 writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+        }
+
+        public string ClientName { get { return string.IsNullOrEmpty(ClientInstanceName) ? ClientID : ClientInstanceName; } }
+
+        /// <summary>
+        /// Writes the control's client object: its members, its JSProperties as fields, and, when
+        /// this request was the control's callback (a postback here), the markup's EndCallback.
+        /// </summary>
+        protected void RenderClientObject(HtmlTextWriter writer, string members, bool endCallback)
+        {
+            System.Web.Script.Serialization.JavaScriptSerializer json = new System.Web.Script.Serialization.JavaScriptSerializer();
+            writer.Write("<script type=\"text/javascript\">window['" + ClientName + "']={" + members);
+            foreach (KeyValuePair<string, object> p in jsProperties)
+                writer.Write("," + json.Serialize(p.Key) + ":" + json.Serialize(p.Value));
+            writer.Write("};");
+            if (endCallback && !string.IsNullOrEmpty(ClientSideEvents.EndCallback))
+                writer.Write("(" + ClientSideEvents.EndCallback + ")(window['" + ClientName + "'],{});");
+            writer.Write("</script>");
         }
 
         /// <summary>Ends the request (a postback here) with a redirect to <paramref name="url"/>.</summary>

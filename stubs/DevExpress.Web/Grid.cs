@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Data;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web.Data;
@@ -160,13 +162,23 @@ namespace DevExpress.Web
         public GridViewToolbarItem Item { get; private set; }
     }
 
-    public class ASPxGridView : ASPxWebControl
+    /// <summary>
+    /// The grid: rows from DataSource or DataSourceID, a focused row the user picks (kept in a
+    /// hidden field), toolbars, and the server events DevExpress raises on callbacks, raised here
+    /// by postbacks whose argument names the event (toolbar|Name, cb|parameter).
+    /// </summary>
+    public class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler
     {
         readonly GridViewColumnCollection columns = new GridViewColumnCollection();
         readonly GridViewToolbarCollection toolbars = new GridViewToolbarCollection();
         readonly ASPxSummaryItemCollection totalSummary = new ASPxSummaryItemCollection();
         readonly GridViewTemplates templates = new GridViewTemplates();
         readonly GridViewDetailRows detailRows = new GridViewDetailRows();
+        readonly ClientSideEvents gridEvents = new ClientSideEvents();
+        DataView rows;
+        bool raised;
+
+        public ASPxGridView() { FocusedRowIndex = -1; }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public GridViewColumnCollection Columns { get { return columns; } }
@@ -183,12 +195,48 @@ namespace DevExpress.Web
         public string KeyFieldName { get; set; }
         public int FocusedRowIndex { get; set; }
         public int PageIndex { get; set; }
-        public int PageCount { get; private set; }
-        public int VisibleRowCount { get; private set; }
-        public bool IsCallback { get; private set; }
+        public int PageCount { get { return 1; } }
+        public int VisibleRowCount { get { return Rows.Count; } }
+        public bool IsCallback { get { return raised; } }
         public bool IsEditing { get; private set; }
 
-        public object GetRowValues(int visibleIndex, params string[] fieldNames) { throw new NotImplementedException(); }
+        /// <summary>The bound rows, selected from the data source the first time they are asked for in a request.</summary>
+        protected DataView Rows
+        {
+            get
+            {
+                if (rows == null)
+                {
+                    object source = DataSource;
+                    if (source == null && !string.IsNullOrEmpty(DataSourceID))
+                    {
+                        IDataSource ds = (IDataSource)NamingContainer.FindControl(DataSourceID);
+                        ds.GetView("").Select(DataSourceSelectArguments.Empty, data => source = data);
+                    }
+                    if (source is DataTable)
+                        source = ((DataTable)source).DefaultView;
+                    rows = source as DataView ?? new DataTable().DefaultView;
+                }
+                return rows;
+            }
+        }
+
+        public override void DataBind()
+        {
+            rows = null;
+            OnDataBinding(EventArgs.Empty);
+        }
+
+        public object GetRowValues(int visibleIndex, params string[] fieldNames)
+        {
+            if (visibleIndex < 0 || visibleIndex >= Rows.Count)
+                return null;
+            DataRowView row = Rows[visibleIndex];
+            if (fieldNames.Length == 1)
+                return row[fieldNames[0]];
+            return Array.ConvertAll(fieldNames, f => row[f]);
+        }
+
         public object GetRowValuesByKeyValue(object keyValue, params string[] fieldNames) { throw new NotImplementedException(); }
         public object GetMasterRowKeyValue() { throw new NotImplementedException(); }
         public object GetTotalSummaryValue(ASPxSummaryItem item) { throw new NotImplementedException(); }
@@ -209,13 +257,264 @@ namespace DevExpress.Web
         public event ASPxGridViewTableRowEventHandler HtmlRowCreated;
         public event ASPxGridViewDetailRowButtonEventHandler DetailRowGetButtonVisibility;
         public event EventHandler BeforePerformDataSelect;
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            Page.RegisterRequiresPostBack(this);
+        }
+
+        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            int index;
+            if (int.TryParse(postCollection[UniqueID + "$FR"], out index))
+                FocusedRowIndex = index;
+            return false;
+        }
+
+        public void RaisePostDataChangedEvent() { }
+
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            raised = true;
+            int bar = eventArgument.IndexOf('|');
+            string kind = bar < 0 ? eventArgument : eventArgument.Substring(0, bar), value = bar < 0 ? "" : eventArgument.Substring(bar + 1);
+            if (kind == "toolbar")
+            {
+                GridViewToolbarItem item = ToolbarItems.Find(i => i.Name == value);
+                if (item != null && item.Command == "Delete")
+                    DeleteRow(FocusedRowIndex);
+                else if (item != null && ToolbarItemClick != null)
+                    ToolbarItemClick(this, new ASPxGridToolbarItemClickEventArgs(item));
+            }
+            else if (kind == "cb" && CustomCallback != null)
+                CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(value));
+        }
+
+        /// <summary>Raises RowDeleting for the row; unless cancelled, the data source deletes it. Then RowDeleted, and the rows are selected again.</summary>
+        public void DeleteRow(int visibleIndex)
+        {
+            if (visibleIndex < 0 || visibleIndex >= Rows.Count)
+                return;
+            System.Collections.Specialized.OrderedDictionary keys = new System.Collections.Specialized.OrderedDictionary(), values = new System.Collections.Specialized.OrderedDictionary();
+            DataRowView row = Rows[visibleIndex];
+            keys[KeyFieldName] = row[KeyFieldName];
+            foreach (DataColumn c in Rows.Table.Columns)
+                values[c.ColumnName] = row[c.ColumnName];
+            ASPxDataDeletingEventArgs e = new ASPxDataDeletingEventArgs(keys, values);
+            if (RowDeleting != null)
+                RowDeleting(this, e);
+            int affected = 0;
+            if (!e.Cancel && !string.IsNullOrEmpty(DataSourceID))
+                ((IDataSource)NamingContainer.FindControl(DataSourceID)).GetView("").Delete(keys, values, (n, ex) => { affected = n; return ex == null; });
+            if (RowDeleted != null)
+                RowDeleted(this, new ASPxDataDeletedEventArgs(affected));
+            DataBind();
+        }
+
+        /// <summary>The text of a cell: its value, or what CustomColumnDisplayText makes of it.</summary>
+        public string GetDisplayText(int visibleIndex, GridViewDataColumn column)
+        {
+            object value = Rows[visibleIndex][column.FieldName];
+            ASPxGridViewColumnDisplayTextEventArgs e = new ASPxGridViewColumnDisplayTextEventArgs(column, visibleIndex, value);
+            if (CustomColumnDisplayText != null)
+                CustomColumnDisplayText(this, e);
+            if (e.DisplayText != null)
+                return e.DisplayText;
+            return value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value);
+        }
+
+        public List<GridViewDataColumn> VisibleDataColumns
+        {
+            get { return columns.FindAll(c => c.Visible && c is GridViewDataColumn).ConvertAll(c => (GridViewDataColumn)c); }
+        }
+
+        List<GridViewToolbarItem> ToolbarItems
+        {
+            get { List<GridViewToolbarItem> all = new List<GridViewToolbarItem>(); foreach (GridViewToolbar t in toolbars) all.AddRange(t.Items); return all; }
+        }
+
+        /// <summary>Keeps what the code set on columns and toolbar items across postbacks.</summary>
+        protected override object SaveViewState()
+        {
+            return new Triplet(base.SaveViewState(), columns.ConvertAll(c => c.Visible).ToArray(),
+                ToolbarItems.ConvertAll(i => new object[] { i.ClientVisible, i.Visible, i.Text }).ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            Triplet state = (Triplet)savedState;
+            base.LoadViewState(state.First);
+            bool[] visible = (bool[])state.Second;
+            for (int i = 0; i < visible.Length && i < columns.Count; i++)
+                columns[i].Visible = visible[i];
+            object[] items = (object[])state.Third;
+            List<GridViewToolbarItem> all = ToolbarItems;
+            for (int i = 0; i < items.Length && i < all.Count; i++)
+            {
+                object[] item = (object[])items[i];
+                all[i].ClientVisible = (bool)item[0];
+                all[i].Visible = (bool)item[1];
+                all[i].Text = (string)item[2];
+            }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (FocusedRowIndex < 0 && Rows.Count > 0)
+                FocusedRowIndex = 0;
+            if (FocusedRowIndex >= Rows.Count)
+                FocusedRowIndex = Rows.Count - 1;
+            Page.ClientScript.GetPostBackEventReference(this, "");
+        }
+
+        string PostBack(string argument)
+        {
+            return HttpUtility.HtmlAttributeEncode("__doPostBack('" + UniqueID + "','" + argument.Replace("'", "\\'") + "')");
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            string focused = ClientID + "_FR";
+            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$FR\" id=\"" + focused + "\" value=\"" + FocusedRowIndex + "\" />");
+            foreach (GridViewToolbar toolbar in toolbars)
+            {
+                writer.Write("<div class=\"toolbar\">");
+                foreach (GridViewToolbarItem item in toolbar.Items)
+                    if (item.Visible)
+                        writer.Write("<button type=\"button\" name=\"" + HttpUtility.HtmlAttributeEncode(item.Name) + "\"" + (item.ClientVisible ? "" : " style=\"display:none\"")
+                            + " onclick=\"" + PostBack("toolbar|" + item.Name) + "\">" + HttpUtility.HtmlEncode(item.Text) + "</button>");
+                writer.Write("</div>");
+            }
+            List<GridViewDataColumn> visible = VisibleDataColumns;
+            writer.Write("<table border=\"1\"><tr>");
+            foreach (GridViewDataColumn c in visible)
+                writer.Write("<th>" + HttpUtility.HtmlEncode(c.Caption ?? c.FieldName) + "</th>");
+            writer.Write("</tr>");
+            for (int i = 0; i < Rows.Count; i++)
+            {
+                writer.Write("<tr data-key=\"" + HttpUtility.HtmlAttributeEncode(Convert.ToString(Rows[i][KeyFieldName])) + "\""
+                    + (i == FocusedRowIndex ? " class=\"focused\" style=\"background:#cde\"" : "")
+                    + " onclick=\"document.getElementById('" + focused + "').value=" + i + ";var r=this.parentNode.rows;for(var j=1;j<r.length;j++)r[j].style.background='';this.style.background='#cde';\""
+                    + (string.IsNullOrEmpty(ClientSideEvents.RowDblClick) ? "" : " ondblclick=\"" + HttpUtility.HtmlAttributeEncode("document.getElementById('" + focused + "').value=" + i + ";(" + ClientSideEvents.RowDblClick + ")(window['" + ClientName + "'],{});") + "\"")
+                    + ">");
+                foreach (GridViewDataColumn c in visible)
+                    writer.Write("<td>" + HttpUtility.HtmlEncode(GetDisplayText(i, c)) + "</td>");
+                writer.Write("</tr>");
+            }
+            writer.Write("</table>");
+            RenderClientObject(writer, "PerformCallback:function(p){__doPostBack('" + UniqueID + "','cb|'+p);}", raised);
+        }
     }
 
+    /// <summary>Writes the rows of the grid named by GridViewID, as the grid shows them, to the response as a file.</summary>
     public class ASPxGridViewExporter : Control
     {
         public string GridViewID { get; set; }
-        public void WriteXlsToResponse(string fileName) { throw new NotImplementedException(); }
-        public void WriteXlsxToResponse(string fileName) { throw new NotImplementedException(); }
+        public bool Landscape { get; set; }
+
+        ASPxGridView Grid { get { return (ASPxGridView)NamingContainer.FindControl(GridViewID); } }
+
+        /// <summary>The caption row, then a row of cell texts for every grid row.</summary>
+        public List<string[]> GetTable()
+        {
+            ASPxGridView grid = Grid;
+            List<GridViewDataColumn> columns = grid.VisibleDataColumns;
+            List<string[]> table = new List<string[]> { columns.ConvertAll(c => c.Caption ?? c.FieldName).ToArray() };
+            for (int i = 0; i < grid.VisibleRowCount; i++)
+                table.Add(columns.ConvertAll(c => grid.GetDisplayText(i, c)).ToArray());
+            return table;
+        }
+
+        public void WriteXlsToResponse(string fileName) { WriteWorkbook(new NPOI.HSSF.UserModel.HSSFWorkbook(), fileName + ".xls", "application/vnd.ms-excel"); }
+
+        public void WriteXlsxToResponse(string fileName) { WriteWorkbook(new NPOI.XSSF.UserModel.XSSFWorkbook(), fileName + ".xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"); }
+
+        void WriteWorkbook(NPOI.SS.UserModel.IWorkbook book, string fileName, string contentType)
+        {
+            NPOI.SS.UserModel.ISheet sheet = book.CreateSheet("Sheet1");
+            sheet.IsRightToLeft = true;
+            List<string[]> table = GetTable();
+            for (int r = 0; r < table.Count; r++)
+            {
+                NPOI.SS.UserModel.IRow row = sheet.CreateRow(r);
+                for (int c = 0; c < table[r].Length; c++)
+                    row.CreateCell(c).SetCellValue(table[r][c]);
+            }
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            book.Write(stream, false);
+            WriteToResponse(stream.ToArray(), fileName, contentType);
+        }
+
+        public void WritePdfToResponse(string fileName)
+        {
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new FileFontResolver();
+            List<string[]> table = GetTable();
+            PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument();
+            PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("DejaVu Sans", 9);
+            PdfSharp.Pdf.PdfPage page = null;
+            PdfSharp.Drawing.XGraphics gfx = null;
+            double y = 0, cell = 0;
+            for (int r = 0; r < table.Count; r++)
+            {
+                if (page == null || y > page.Height.Point - 40)
+                {
+                    page = document.AddPage();
+                    page.Orientation = Landscape ? PdfSharp.PageOrientation.Landscape : PdfSharp.PageOrientation.Portrait;
+                    gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                    y = 40;
+                    cell = (page.Width.Point - 80) / Math.Max(1, table[0].Length);
+                }
+                // Right to left: the first column at the right edge.
+                for (int c = 0; c < table[r].Length; c++)
+                    gfx.DrawString(Visual(table[r][c]), font, PdfSharp.Drawing.XBrushes.Black,
+                        new PdfSharp.Drawing.XRect(page.Width.Point - 40 - (c + 1) * cell, y, cell, 16), PdfSharp.Drawing.XStringFormats.CenterRight);
+                y += 18;
+            }
+            if (page == null)
+                document.AddPage();
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            document.Save(stream, false);
+            WriteToResponse(stream.ToArray(), fileName + ".pdf", "application/pdf");
+        }
+
+        /// <summary>Arabic text in the left-to-right order the PDF draws glyphs in.</summary>
+        static string Visual(string text)
+        {
+            foreach (char ch in text)
+                if (ch >= '\u0600' && ch <= '\u06FF')
+                {
+                    char[] chars = text.ToCharArray();
+                    Array.Reverse(chars);
+                    return new string(chars);
+                }
+            return text;
+        }
+
+        static void WriteToResponse(byte[] data, string fileName, string contentType)
+        {
+            System.Web.HttpResponse response = HttpContext.Current.Response;
+            response.Clear();
+            response.ContentType = contentType;
+            response.AddHeader("Content-Disposition", "attachment; filename*=UTF-8''" + Uri.EscapeDataString(fileName));
+            response.BinaryWrite(data);
+            response.End();
+        }
+
+        /// <summary>Gives PDFsharp the DejaVu Sans font files of this machine (they hold the Arabic letters).</summary>
+        class FileFontResolver : PdfSharp.Fonts.IFontResolver
+        {
+            const string Folder = "/usr/share/fonts/truetype/dejavu/";
+
+            public PdfSharp.Fonts.FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
+            {
+                return new PdfSharp.Fonts.FontResolverInfo(isBold ? "DejaVuSans-Bold" : "DejaVuSans");
+            }
+
+            public byte[] GetFont(string faceName) { return System.IO.File.ReadAllBytes(Folder + faceName + ".ttf"); }
+        }
     }
 }
 
