@@ -38,4 +38,28 @@ public class DataTests
         WaitFor("select count(*) from app_ver");
         Assert.Equal(rows, Convert.ToInt64(Site.Scalar("select (select count(*) from account_tree)+(select count(*) from user_priv)+(select count(*) from units)")));
     }
+
+    [Fact]
+    public void A_failing_statement_rolls_the_whole_transaction_back()
+    {
+        Site.Scalar("delete from bill_transactions where bill_id=9041; delete from bills where id=9041");
+        Site.Scalar("insert into bills(id,tr_type,date_,amount,bill_no2,comp_id,r_user_id) values(9041,4,'2026-12-01',1,9041,1,1)");
+        Site.Scalar("insert into bill_transactions(bill_id,item_id,qty,qty_pr,cost_price,unit_id,u_val) values(9041,1,1,1,1,1,1)");
+        // The header delete fails after the lines delete has run.
+        Site.Scalar(@"create or replace function refuse_delete() returns trigger language plpgsql as $$ begin raise exception 'refused'; end $$;
+            create trigger refuse_delete before delete on bills for each row when (old.id = 9041) execute function refuse_delete()");
+        try
+        {
+            var site = Site.Admin();
+            site.Get("pages/report_adj.aspx");
+            var rows = System.Text.RegularExpressions.Regex.Matches(site.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+            site.Grid("pages/report_adj.aspx", "toolbar|Delete", rows.IndexOf("9041"));
+        }
+        finally
+        {
+            Site.Scalar("drop trigger refuse_delete on bills; drop function refuse_delete()");
+        }
+        Assert.Equal(1L, Site.Scalar("select count(*) from bills where id=9041"));
+        Assert.Equal(1L, Site.Scalar("select count(*) from bill_transactions where bill_id=9041"));
+    }
 }
