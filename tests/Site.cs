@@ -45,7 +45,7 @@ public class Site
     /// <summary>A postback to the grid on the last page, as its toolbar or client object makes it, with the row the user focused.</summary>
     public string Grid(string url, string argument, int focused = 0)
     {
-        string grid = Regex.Match(Html, "__doPostBack\\(&#39;([^&]*ASPxGridView1)&#39;").Groups[1].Value;
+        string grid = Regex.Match(Html, "__doPostBack\\((?:&#39;|')([^&']*ASPxGridView1)(?:&#39;|')").Groups[1].Value;
         return Post(url, new Dictionary<string, string> { ["__EVENTTARGET"] = grid, ["__EVENTARGUMENT"] = argument, [grid + "$FR"] = focused.ToString() });
     }
 

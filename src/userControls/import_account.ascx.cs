@@ -95,7 +95,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
                 ss[3] = "0";
                 ss[4] = "0";
                 ss[6] = user_id;
-                for (i = 1; i <= iColCnt; i++)
+                for (i = 1; i <= iColCnt && i <= 6; i++)
                 {
                     Microsoft.Office.Interop.Excel.Range range = ExcelWorksheet.Cells[j, i] as Microsoft.Office.Interop.Excel.Range;
 

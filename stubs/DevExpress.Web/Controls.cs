@@ -89,10 +89,10 @@ namespace DevExpress.Web
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxWebControl : WebControl
     {
-        public ASPxWebControl() : base(HtmlTextWriterTag.Div) { ClientVisible = true; }
-        public ASPxWebControl(HtmlTextWriterTag tag) : base(tag) { ClientVisible = true; }
+        public ASPxWebControl() : base(HtmlTextWriterTag.Div) { }
+        public ASPxWebControl(HtmlTextWriterTag tag) : base(tag) { }
 
-        public bool ClientVisible { get; set; }
+        public bool ClientVisible { get { return (bool)(ViewState["ClientVisible"] ?? true); } set { ViewState["ClientVisible"] = value; } }
         public string ClientInstanceName { get; set; }
         public string Theme { get; set; }
 
@@ -116,6 +116,31 @@ namespace DevExpress.Web
         /// Writes the control's client object: its members, its JSProperties as fields, and, when
         /// this request was the control's callback (a postback here), the markup's EndCallback.
         /// </summary>
+        protected string Json(object value) { return new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(value); }
+
+        /// <summary>The markup's handler of a client event, called with the client object, or "" when there is none.</summary>
+        protected string ClientEvent(string handler, string args)
+        {
+            return string.IsNullOrEmpty(handler) ? "" : "(" + handler + ")(window['" + ClientName + "']," + args + ");";
+        }
+
+        /// <summary>Runs a script once the page, with every client object, has loaded.</summary>
+        protected static string OnPageLoad(string script)
+        {
+            return "window.addEventListener('load',function(){" + script + "});";
+        }
+
+        protected string PostBackScript(string argument)
+        {
+            return "__doPostBack('" + UniqueID + "'," + Json(argument) + ")";
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            Page.ClientScript.GetPostBackEventReference(this, "");
+        }
+
         protected void RenderClientObject(HtmlTextWriter writer, string members, bool endCallback)
         {
             System.Web.Script.Serialization.JavaScriptSerializer json = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -124,7 +149,7 @@ namespace DevExpress.Web
                 writer.Write("," + json.Serialize(p.Key) + ":" + json.Serialize(p.Value));
             writer.Write("};");
             if (endCallback && !string.IsNullOrEmpty(ClientSideEvents.EndCallback))
-                writer.Write("(" + ClientSideEvents.EndCallback + ")(window['" + ClientName + "'],{});");
+                writer.Write(OnPageLoad(ClientEvent(ClientSideEvents.EndCallback, "{}")));
             writer.Write("</script>");
         }
 
@@ -143,11 +168,11 @@ namespace DevExpress.Web
         protected override void RenderContents(HtmlTextWriter writer) { writer.Write(System.Web.HttpUtility.HtmlEncode(Text)); }
     }
 
-    public class ASPxButton : ASPxWebControl
+    public class ASPxButton : ASPxWebControl, IPostBackEventHandler
     {
-        public ASPxButton() : base(HtmlTextWriterTag.Input) { UseSubmitBehavior = true; }
-        public string Text { get; set; }
-        public bool UseSubmitBehavior { get; set; }
+        public ASPxButton() : base(HtmlTextWriterTag.Input) { }
+        public string Text { get { return (string)ViewState["Text"] ?? ""; } set { ViewState["Text"] = value; } }
+        public bool UseSubmitBehavior { get { return (bool)(ViewState["UseSubmitBehavior"] ?? true); } set { ViewState["UseSubmitBehavior"] = value; } }
         public bool AutoPostBack { get; set; }
         public string CommandName { get; set; }
         public string CommandArgument { get; set; }
@@ -155,11 +180,59 @@ namespace DevExpress.Web
         public event CommandEventHandler Command;
         protected virtual void OnClick(EventArgs e) { if (Click != null) Click(this, e); }
         protected virtual void OnCommand(CommandEventArgs e) { if (Command != null) Command(this, e); }
+
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            OnClick(EventArgs.Empty);
+            OnCommand(new CommandEventArgs(CommandName, CommandArgument));
+        }
+
+        /// <summary>A submit button; with a client Click handler, a button that runs it and posts back when it leaves processOnServer true.</summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
+            if (string.IsNullOrEmpty(ClientSideEvents.Click) && UseSubmitBehavior)
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+            else
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "button");
+                writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var e={processOnServer:" + (string.IsNullOrEmpty(ClientSideEvents.Click) || AutoPostBack ? "true" : "false") + "};"
+                    + ClientEvent(ClientSideEvents.Click, "e") + "if(e.processOnServer)" + PostBackScript(""));
+            }
+        }
     }
 
-    public class ASPxHiddenField : ASPxWebControl
+    /// <summary>Values kept on the client between requests: a hidden input holding them as JSON, and a client object with Set and Get.</summary>
+    public class ASPxHiddenField : ASPxWebControl, IPostBackDataHandler
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        Dictionary<string, object> values = new Dictionary<string, object>();
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            Page.RegisterRequiresPostBack(this);
+        }
+
+        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            string posted = postCollection[UniqueID];
+            if (!string.IsNullOrEmpty(posted))
+                values = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<Dictionary<string, object>>(posted);
+            return false;
+        }
+
+        public void RaisePostDataChangedEvent() { }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + ClientID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Json(values)) + "\" />");
+            writer.Write("<script type=\"text/javascript\">window['" + ClientName + "']={input:document.getElementById('" + ClientID + "'),"
+                + "Get:function(k){return JSON.parse(this.input.value)[k];},Set:function(k,v){var o=JSON.parse(this.input.value);o[k]=v;this.input.value=JSON.stringify(o);},"
+                + "Contains:function(k){return k in JSON.parse(this.input.value);}};</script>");
+        }
+
         public void Set(string key, object value) { values[key] = value; }
         public object Get(string key) { object v; values.TryGetValue(key, out v); return v; }
         public bool TryGet(string key, out object value) { return values.TryGetValue(key, out value); }
@@ -194,16 +267,47 @@ namespace DevExpress.Web
         }
     }
 
-    public class ASPxCallbackPanel : ASPxPanel
+    /// <summary>A panel whose PerformCallback(p) posts back with p, raising Callback; the markup's EndCallback runs after.</summary>
+    public class ASPxCallbackPanel : ASPxPanel, IPostBackEventHandler
     {
+        bool raised;
         public event CallbackEventHandlerBase Callback;
         protected virtual void OnCallback(CallbackEventArgsBase e) { if (Callback != null) Callback(this, e); }
+
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            raised = true;
+            OnCallback(new CallbackEventArgsBase(eventArgument));
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            base.RenderContents(writer);
+            RenderClientObject(writer, "PerformCallback:function(p){" + PostBackScript("").Replace("\"\")", "String(p))") + "}", raised);
+        }
     }
 
+    /// <summary>A popup: a box shown when ShowOnPageLoad is set, with client Show and Hide.</summary>
     public class ASPxPopupControl : ASPxWebControl
     {
-        public bool ShowOnPageLoad { get; set; }
+        public bool ShowOnPageLoad { get { return (bool)(ViewState["ShowOnPageLoad"] ?? false); } set { ViewState["ShowOnPageLoad"] = value; } }
         public string HeaderText { get; set; }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "popup");
+            if (!ShowOnPageLoad)
+                writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(HeaderText))
+                writer.Write("<h3>" + System.Web.HttpUtility.HtmlEncode(HeaderText) + "</h3>");
+            base.RenderContents(writer);
+            RenderClientObject(writer, "Show:function(){document.getElementById('" + ClientID + "').style.display='';},Hide:function(){document.getElementById('" + ClientID + "').style.display='none';}", false);
+        }
         readonly ContentCollection contentCollection = new ContentCollection();
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public ContentCollection ContentCollection { get { return contentCollection; } }
@@ -216,11 +320,45 @@ namespace DevExpress.Web
         }
     }
 
-    public class ASPxUploadControl : ASPxWebControl
+    /// <summary>A file input; a posted file raises FileUploadComplete, and the markup's client FileUploadComplete gets its CallbackData.</summary>
+    public class ASPxUploadControl : ASPxWebControl, IPostBackDataHandler
     {
+        string callbackData;
         public string UploadMode { get; set; }
         public event FileUploadCompleteEventHandler FileUploadComplete;
         protected virtual void OnFileUploadComplete(FileUploadCompleteEventArgs e) { if (FileUploadComplete != null) FileUploadComplete(this, e); }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            Page.RegisterRequiresPostBack(this);
+        }
+
+        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            System.Web.HttpPostedFile file = Page.Request.Files[UniqueID];
+            return file != null && file.ContentLength > 0;
+        }
+
+        public void RaisePostDataChangedEvent()
+        {
+            FileUploadCompleteEventArgs e = new FileUploadCompleteEventArgs(new UploadedFile(Page.Request.Files[UniqueID]));
+            OnFileUploadComplete(e);
+            callbackData = e.CallbackData;
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            Page.Form.Enctype = "multipart/form-data";
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.Write("<input type=\"file\" name=\"" + UniqueID + "\" /><input type=\"submit\" value=\"رفع\" />");
+            if (callbackData != null)
+                writer.Write("<script type=\"text/javascript\">" + OnPageLoad(ClientEvent(ClientSideEvents.FileUploadComplete, "{callbackData:" + Json(callbackData) + "}")) + "</script>");
+        }
     }
 
     public class ASPxPager : ASPxWebControl
@@ -229,13 +367,62 @@ namespace DevExpress.Web
     }
 
     /// <summary>Base of the editors (what a grid's CellEditorInitialize hands over as e.Editor).</summary>
-    public class ASPxEditBase : ASPxWebControl
+    /// <summary>An editor: an input whose posted text becomes its value, with a client object (GetValue, SetValue, GetText).</summary>
+    public class ASPxEditBase : ASPxWebControl, IPostBackDataHandler
     {
         public ASPxEditBase() : base(HtmlTextWriterTag.Input) { }
-        public virtual object Value { get; set; }
+        public virtual object Value { get { return ViewState["Value"]; } set { ViewState["Value"] = value; } }
         public virtual string Text { get { return Value == null ? "" : Value.ToString(); } set { Value = value; } }
-        public bool ReadOnly { get; set; }
-        public string ErrorText { get; set; }
+        public bool ReadOnly { get { return (bool)(ViewState["ReadOnly"] ?? false); } set { ViewState["ReadOnly"] = value; } }
+        public string ErrorText { get { return (string)ViewState["ErrorText"]; } set { ViewState["ErrorText"] = value; } }
+        public bool AutoPostBack { get; set; }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            Page.RegisterRequiresPostBack(this);
+        }
+
+        public virtual bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            string posted = postCollection[UniqueID];
+            if (posted == null || ReadOnly || posted == Text)
+                return false;
+            SetPostedText(posted);
+            return true;
+        }
+
+        protected internal virtual void SetPostedText(string posted) { Value = posted == "" ? null : posted; }
+
+        public void RaisePostDataChangedEvent() { OnValueChanged(EventArgs.Empty); }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
+            if (ReadOnly)
+                writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
+            AddClientEvents(writer);
+        }
+
+        protected void AddClientEvents(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(ClientSideEvents.KeyDown))
+                writer.AddAttribute("onkeydown", ClientEvent(ClientSideEvents.KeyDown, "{htmlEvent:event}"));
+            string changed = ClientEvent(ClientSideEvents.ValueChanged ?? ClientSideEvents.SelectedIndexChanged, "{}") + (AutoPostBack ? PostBackScript("") : "");
+            if (changed != "")
+                writer.AddAttribute(HtmlTextWriterAttribute.Onchange, changed);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            if (!string.IsNullOrEmpty(ErrorText))
+                writer.Write("<span class=\"error\" style=\"color:red\">" + System.Web.HttpUtility.HtmlEncode(ErrorText) + "</span>");
+            RenderClientObject(writer, "el:document.getElementById('" + ClientID + "'),GetValue:function(){return this.el.value;},GetText:function(){return this.el.value;},SetValue:function(v){this.el.value=v==null?'':v;},SetText:function(v){this.el.value=v;},Focus:function(){this.el.focus();}", false);
+        }
         public string NullText { get; set; }
         public event EventHandler ValueChanged;
         public event ValidationEventHandler Validation;
@@ -251,7 +438,40 @@ namespace DevExpress.Web
         protected virtual void OnButtonClick(ButtonEditClickEventArgs e) { if (ButtonClick != null) ButtonClick(this, e); }
     }
 
-    public class ASPxDateEdit : ASPxEditBase { }
+    /// <summary>A date editor: its Value a DateTime, its Text the ISO date that the SQL's date() reads.</summary>
+    public class ASPxDateEdit : ASPxEditBase
+    {
+        public override string Text
+        {
+            get { return Value is DateTime ? ((DateTime)Value).ToString("yyyy-MM-dd") : base.Text; }
+            set { Value = value; }
+        }
+
+        protected internal override void SetPostedText(string posted)
+        {
+            DateTime d;
+            Value = DateTime.TryParse(posted, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out d) ? (object)d : null;
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "date");
+        }
+    }
+
+    /// <summary>Lets markup name a type, as ValueType="System.Int32".</summary>
+    public class TypeNameConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) { return sourceType == typeof(string); }
+        public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) { return Type.GetType((string)value, true); }
+        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) { return destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor); }
+
+        public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+        {
+            return new System.ComponentModel.Design.Serialization.InstanceDescriptor(typeof(Type).GetMethod("GetType", new Type[] { typeof(string) }), new object[] { ((Type)value).AssemblyQualifiedName });
+        }
+    }
 
     public class ListEditItem
     {
@@ -261,26 +481,121 @@ namespace DevExpress.Web
         public object Value { get; set; }
     }
 
-    public class ListEditItemCollection : List<ListEditItem> { }
+    public class ListEditItemCollection : List<ListEditItem>
+    {
+        public ListEditItem FindByValue(object value) { return Find(i => i.Value != null && value != null && i.Value.ToString() == value.ToString()); }
+        public ListEditItem FindByText(string text) { return Find(i => i.Text == text); }
+    }
 
+    /// <summary>An editor choosing among items (from markup or bound from a data source); values are of ValueType.</summary>
     public class ASPxListEdit : ASPxEditBase
     {
         readonly ListEditItemCollection items = new ListEditItemCollection();
+        bool bound;
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public ListEditItemCollection Items { get { return items; } }
-        public string TextField { get; set; }
-        public string ValueField { get; set; }
-        public Type ValueType { get; set; }
-        public virtual int SelectedIndex { get; set; }
-        public void DataBindItems() { DataBind(); }
-    }
-
-    public class ASPxRadioButtonList : ASPxListEdit { }
-
-    public class ASPxComboBox : ASPxListEdit
-    {
         public object DataSource { get; set; }
         public string DataSourceID { get; set; }
+        public string TextField { get; set; }
+        public string ValueField { get; set; }
+        [TypeConverter(typeof(TypeNameConverter))]
+        public Type ValueType { get; set; }
+
+        public virtual int SelectedIndex
+        {
+            get { ListEditItem item = items.FindByValue(Value); return item == null ? -1 : items.IndexOf(item); }
+            set { Value = value >= 0 && value < items.Count ? items[value].Value : null; }
+        }
+
+        public override string Text
+        {
+            get { ListEditItem item = items.FindByValue(Value); return item != null ? item.Text : base.Text; }
+            set { ListEditItem item = items.FindByText(value); Value = item != null ? item.Value : value; }
+        }
+
+        protected object Typed(object value)
+        {
+            if (value == null || value is DBNull || ValueType == null || ValueType.IsInstanceOfType(value))
+                return value is DBNull ? null : value;
+            try { return Convert.ChangeType(value, ValueType, System.Globalization.CultureInfo.InvariantCulture); }
+            catch (FormatException) { return value; }
+        }
+
+        protected internal override void SetPostedText(string posted)
+        {
+            ListEditItem item = items.FindByValue(posted) ?? items.FindByText(posted);
+            Value = item != null ? item.Value : posted == "" ? null : Typed(posted);
+        }
+
+        /// <summary>Fills the items from DataSource or DataSourceID.</summary>
+        public override void DataBind()
+        {
+            OnDataBinding(EventArgs.Empty);
+            object source = DataSource;
+            if (source == null && !string.IsNullOrEmpty(DataSourceID))
+                ((IDataSource)NamingContainer.FindControl(DataSourceID)).GetView("").Select(DataSourceSelectArguments.Empty, data => source = data);
+            if (source is System.Data.DataTable)
+                source = ((System.Data.DataTable)source).DefaultView;
+            if (source == null)
+                return;
+            bound = true;
+            items.Clear();
+            foreach (object row in (System.Collections.IEnumerable)source)
+            {
+                object value = DataBinder.Eval(row, ValueField ?? TextField), text = DataBinder.Eval(row, TextField ?? ValueField);
+                items.Add(new ListEditItem(Convert.ToString(text), Typed(value)));
+            }
+        }
+
+        public void DataBindItems() { DataBind(); }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            if (!bound && items.Count == 0 && !string.IsNullOrEmpty(DataSourceID))
+                DataBind();
+            base.OnPreRender(e);
+        }
+
+        protected override object SaveViewState()
+        {
+            return new Pair(base.SaveViewState(), items.ConvertAll(i => new Pair(i.Text, i.Value)).ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            Pair state = (Pair)savedState;
+            base.LoadViewState(state.First);
+            items.Clear();
+            foreach (Pair i in (Pair[])state.Second)
+                items.Add(new ListEditItem((string)i.First, i.Second));
+            bound = true;
+        }
+    }
+
+    public class ASPxRadioButtonList : ASPxListEdit
+    {
+        protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Span; } }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+            if (!ClientVisible)
+                writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            foreach (ListEditItem item in Items)
+                writer.Write("<label><input type=\"radio\" name=\"" + UniqueID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Convert.ToString(item.Value)) + "\""
+                    + (Equals(Convert.ToString(item.Value), Convert.ToString(Value)) ? " checked=\"checked\"" : "") + (ReadOnly ? " disabled=\"disabled\"" : "") + " />"
+                    + System.Web.HttpUtility.HtmlEncode(item.Text) + "</label> ");
+        }
+    }
+
+    /// <summary>A combo box: a list to pick from, or with DropDownStyle DropDown a text input that also takes a typed text.</summary>
+    public class ASPxComboBox : ASPxListEdit, IPostBackEventHandler
+    {
+        public string DropDownStyle { get; set; }
         public event CallbackEventHandlerBase Callback;
         public event ButtonEditClickEventHandler ButtonClick;
         public event ListEditItemsRequestedByFilterConditionEventHandler ItemsRequestedByFilterCondition;
@@ -289,6 +604,51 @@ namespace DevExpress.Web
         protected virtual void OnButtonClick(ButtonEditClickEventArgs e) { if (ButtonClick != null) ButtonClick(this, e); }
         protected virtual void OnItemsRequestedByFilterCondition(ListEditItemsRequestedByFilterConditionEventArgs e) { if (ItemsRequestedByFilterCondition != null) ItemsRequestedByFilterCondition(this, e); }
         protected virtual void OnItemRequestedByValue(ListEditItemRequestedByValueEventArgs e) { if (ItemRequestedByValue != null) ItemRequestedByValue(this, e); }
+
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            OnCallback(new CallbackEventArgsBase(eventArgument));
+        }
+
+        protected override HtmlTextWriterTag TagKey { get { return DropDownStyle == "DropDown" ? HtmlTextWriterTag.Input : HtmlTextWriterTag.Select; } }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            if (DropDownStyle == "DropDown")
+            {
+                base.AddAttributesToRender(writer);
+                writer.AddAttribute("list", ClientID + "_items");
+                return;
+            }
+            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+            if (!ClientVisible)
+                writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+            if (ReadOnly)
+                writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
+            AddClientEvents(writer);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (Value == null)
+                writer.Write("<option value=\"\"></option>");
+            foreach (ListEditItem item in Items)
+                writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Convert.ToString(item.Value)) + "\""
+                    + (item.Value != null && Value != null && item.Value.ToString() == Value.ToString() ? " selected=\"selected\"" : "") + ">" + System.Web.HttpUtility.HtmlEncode(item.Text) + "</option>");
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            if (DropDownStyle == "DropDown")
+            {
+                writer.Write("<datalist id=\"" + ClientID + "_items\">");
+                foreach (ListEditItem item in Items)
+                    writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(item.Text) + "\"></option>");
+                writer.Write("</datalist>");
+            }
+        }
     }
 
     public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }

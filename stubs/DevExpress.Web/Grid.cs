@@ -24,11 +24,19 @@ namespace DevExpress.Web
 
     public class GridViewColumn
     {
+        readonly GridViewEditFormSettings editFormSettings = new GridViewEditFormSettings();
         public GridViewColumn() { Visible = true; }
+        public GridViewEditFormSettings EditFormSettings { get { return editFormSettings; } }
         public string Name { get; set; }
         public string Caption { get; set; }
         public bool Visible { get; set; }
         public int VisibleIndex { get; set; }
+    }
+
+    public class GridViewEditFormSettings
+    {
+        public GridViewEditFormSettings() { Visible = true; }
+        public bool Visible { get; set; }
     }
 
     public class GridViewDataColumn : GridViewColumn
@@ -44,11 +52,18 @@ namespace DevExpress.Web
 
     public class ComboBoxProperties
     {
+        readonly ListEditItemCollection items = new ListEditItemCollection();
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ListEditItemCollection Items { get { return items; } }
         public object DataSource { get; set; }
         public string DataSourceID { get; set; }
         public string TextField { get; set; }
         public string ValueField { get; set; }
+        [TypeConverter(typeof(TypeNameConverter))]
         public Type ValueType { get; set; }
+        readonly ClientSideEvents clientSideEvents = new ClientSideEvents();
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ClientSideEvents ClientSideEvents { get { return clientSideEvents; } }
     }
 
     public class GridViewDataComboBoxColumn : GridViewDataColumn
@@ -112,7 +127,8 @@ namespace DevExpress.Web
 
     public class GridViewDetailRows
     {
-        readonly List<int> expanded = new List<int>();
+        readonly List<string> expanded;
+        internal GridViewDetailRows(List<string> expanded) { this.expanded = expanded; }
         public void CollapseAllRows() { expanded.Clear(); }
     }
 
@@ -156,6 +172,8 @@ namespace DevExpress.Web
         public GridViewDetailRowButtonState ButtonState { get; set; }
     }
 
+    public delegate void ASPxGridViewToolbarItemClickEventHandler(object source, DevExpress.Web.Data.ASPxGridViewToolbarItemClickEventArgs e);
+
     public class ASPxGridToolbarItemClickEventArgs : EventArgs
     {
         public ASPxGridToolbarItemClickEventArgs(GridViewToolbarItem item) { Item = item; }
@@ -167,18 +185,18 @@ namespace DevExpress.Web
     /// hidden field), toolbars, and the server events DevExpress raises on callbacks, raised here
     /// by postbacks whose argument names the event (toolbar|Name, cb|parameter).
     /// </summary>
-    public class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler
+    public partial class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler, INamingContainer
     {
         readonly GridViewColumnCollection columns = new GridViewColumnCollection();
         readonly GridViewToolbarCollection toolbars = new GridViewToolbarCollection();
         readonly ASPxSummaryItemCollection totalSummary = new ASPxSummaryItemCollection();
         readonly GridViewTemplates templates = new GridViewTemplates();
-        readonly GridViewDetailRows detailRows = new GridViewDetailRows();
+        readonly GridViewDetailRows detailRows;
         readonly ClientSideEvents gridEvents = new ClientSideEvents();
         DataView rows;
         bool raised;
 
-        public ASPxGridView() { FocusedRowIndex = -1; }
+        public ASPxGridView() { FocusedRowIndex = -1; detailRows = new GridViewDetailRows(expanded); }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public GridViewColumnCollection Columns { get { return columns; } }
@@ -198,15 +216,18 @@ namespace DevExpress.Web
         public int PageCount { get { return 1; } }
         public int VisibleRowCount { get { return Rows.Count; } }
         public bool IsCallback { get { return raised; } }
-        public bool IsEditing { get; private set; }
+        public bool IsEditing { get { return editing; } }
 
-        /// <summary>The bound rows, selected from the data source the first time they are asked for in a request.</summary>
+        /// <summary>The bound rows, selected from the data source (after DataBinding) the first time they are asked for in a request.</summary>
         protected DataView Rows
         {
             get
             {
                 if (rows == null)
                 {
+                    OnDataBinding(EventArgs.Empty);
+                    if (BeforePerformDataSelect != null)
+                        BeforePerformDataSelect(this, EventArgs.Empty);
                     object source = DataSource;
                     if (source == null && !string.IsNullOrEmpty(DataSourceID))
                     {
@@ -221,10 +242,10 @@ namespace DevExpress.Web
             }
         }
 
+        /// <summary>Selects the rows again (raising DataBinding) when they are next asked for.</summary>
         public override void DataBind()
         {
             rows = null;
-            OnDataBinding(EventArgs.Empty);
         }
 
         public object GetRowValues(int visibleIndex, params string[] fieldNames)
@@ -238,12 +259,17 @@ namespace DevExpress.Web
         }
 
         public object GetRowValuesByKeyValue(object keyValue, params string[] fieldNames) { throw new NotImplementedException(); }
-        public object GetMasterRowKeyValue() { throw new NotImplementedException(); }
+        /// <summary>The key of the master row whose detail row holds this grid.</summary>
+        public object GetMasterRowKeyValue()
+        {
+            for (Control c = Parent; c != null; c = c.Parent)
+                if (c is GridViewDetailRowTemplateContainer)
+                    return ((GridViewDetailRowTemplateContainer)c).KeyValue;
+            return null;
+        }
         public object GetTotalSummaryValue(ASPxSummaryItem item) { throw new NotImplementedException(); }
-        public void CancelEdit() { throw new NotImplementedException(); }
-        public void UpdateEdit() { throw new NotImplementedException(); }
 
-        public event ASPxGridToolbarItemClickEventHandler ToolbarItemClick;
+        public event ASPxGridViewToolbarItemClickEventHandler ToolbarItemClick;
         public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
         public event ASPxDataDeletingEventHandler RowDeleting;
         public event ASPxDataDeletedEventHandler RowDeleted;
@@ -269,6 +295,8 @@ namespace DevExpress.Web
             int index;
             if (int.TryParse(postCollection[UniqueID + "$FR"], out index))
                 FocusedRowIndex = index;
+            if (editing)
+                CreateEditors(postCollection);
             return false;
         }
 
@@ -284,9 +312,19 @@ namespace DevExpress.Web
                 GridViewToolbarItem item = ToolbarItems.Find(i => i.Name == value);
                 if (item != null && item.Command == "Delete")
                     DeleteRow(FocusedRowIndex);
+                else if (item != null && item.Command == "New")
+                    AddNewRow();
+                else if (item != null && item.Command == "Edit")
+                    StartEdit(FocusedRowIndex);
                 else if (item != null && ToolbarItemClick != null)
-                    ToolbarItemClick(this, new ASPxGridToolbarItemClickEventArgs(item));
+                    ToolbarItemClick(this, new ASPxGridViewToolbarItemClickEventArgs(item));
             }
+            else if (kind == "update")
+                UpdateEdit();
+            else if (kind == "cancel")
+                CancelEdit();
+            else if (kind == "detail")
+                ToggleDetailRow(value);
             else if (kind == "cb" && CustomCallback != null)
                 CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(value));
         }
@@ -321,6 +359,10 @@ namespace DevExpress.Web
                 CustomColumnDisplayText(this, e);
             if (e.DisplayText != null)
                 return e.DisplayText;
+            GridViewDataComboBoxColumn combo = column as GridViewDataComboBoxColumn;
+            ListEditItem item = combo == null ? null : combo.PropertiesComboBox.Items.FindByValue(value);
+            if (item != null)
+                return item.Text;
             return value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value);
         }
 
@@ -337,14 +379,15 @@ namespace DevExpress.Web
         /// <summary>Keeps what the code set on columns and toolbar items across postbacks.</summary>
         protected override object SaveViewState()
         {
-            return new Triplet(base.SaveViewState(), columns.ConvertAll(c => c.Visible).ToArray(),
+            return new Triplet(new Pair(base.SaveViewState(), SaveEditState()), columns.ConvertAll(c => c.Visible).ToArray(),
                 ToolbarItems.ConvertAll(i => new object[] { i.ClientVisible, i.Visible, i.Text }).ToArray());
         }
 
         protected override void LoadViewState(object savedState)
         {
             Triplet state = (Triplet)savedState;
-            base.LoadViewState(state.First);
+            base.LoadViewState(((Pair)state.First).First);
+            LoadEditState(((Pair)state.First).Second);
             bool[] visible = (bool[])state.Second;
             for (int i = 0; i < visible.Length && i < columns.Count; i++)
                 columns[i].Visible = visible[i];
@@ -362,6 +405,7 @@ namespace DevExpress.Web
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            CreateDetailRows();
             if (FocusedRowIndex < 0 && Rows.Count > 0)
                 FocusedRowIndex = 0;
             if (FocusedRowIndex >= Rows.Count)
@@ -387,8 +431,11 @@ namespace DevExpress.Web
                             + " onclick=\"" + PostBack("toolbar|" + item.Name) + "\">" + HttpUtility.HtmlEncode(item.Text) + "</button>");
                 writer.Write("</div>");
             }
+            RenderEditForm(writer);
             List<GridViewDataColumn> visible = VisibleDataColumns;
             writer.Write("<table border=\"1\"><tr>");
+            if (templates.DetailRow != null)
+                writer.Write("<th></th>");
             foreach (GridViewDataColumn c in visible)
                 writer.Write("<th>" + HttpUtility.HtmlEncode(c.Caption ?? c.FieldName) + "</th>");
             writer.Write("</tr>");
@@ -399,12 +446,16 @@ namespace DevExpress.Web
                     + " onclick=\"document.getElementById('" + focused + "').value=" + i + ";var r=this.parentNode.rows;for(var j=1;j<r.length;j++)r[j].style.background='';this.style.background='#cde';\""
                     + (string.IsNullOrEmpty(ClientSideEvents.RowDblClick) ? "" : " ondblclick=\"" + HttpUtility.HtmlAttributeEncode("document.getElementById('" + focused + "').value=" + i + ";(" + ClientSideEvents.RowDblClick + ")(window['" + ClientName + "'],{});") + "\"")
                     + ">");
+                RenderDetailButton(writer, i);
                 foreach (GridViewDataColumn c in visible)
                     writer.Write("<td>" + HttpUtility.HtmlEncode(GetDisplayText(i, c)) + "</td>");
                 writer.Write("</tr>");
+                RenderDetailRow(writer, i, visible.Count + 1);
             }
             writer.Write("</table>");
-            RenderClientObject(writer, "PerformCallback:function(p){__doPostBack('" + UniqueID + "','cb|'+p);}", raised);
+            RenderClientObject(writer, "PerformCallback:function(p){__doPostBack('" + UniqueID + "','cb|'+p);},"
+                + "SetVisible:function(v){document.getElementById('" + ClientID + "').style.display=v?'':'none';},"
+                + "GetEditValue:function(f){var e=document.getElementsByName('" + UniqueID + "$ed_'+f)[0];return e?e.value:null;}", raised);
         }
     }
 
@@ -527,7 +578,6 @@ namespace DevExpress.Web.Data
     public delegate void ASPxDataValidationEventHandler(object sender, ASPxDataValidationEventArgs e);
     public delegate void ASPxDataInitNewRowEventHandler(object sender, ASPxDataInitNewRowEventArgs e);
     public delegate void ASPxDataBatchUpdateEventHandler(object sender, ASPxDataBatchUpdateEventArgs e);
-    public delegate void ASPxGridViewToolbarItemClickEventHandler(object source, ASPxGridViewToolbarItemClickEventArgs e);
 
     public class ASPxDataDeletingEventArgs : System.ComponentModel.CancelEventArgs
     {
@@ -601,9 +651,8 @@ namespace DevExpress.Web.Data
         public bool Handled { get; set; }
     }
 
-    public class ASPxGridViewToolbarItemClickEventArgs : EventArgs
+    public class ASPxGridViewToolbarItemClickEventArgs : ASPxGridToolbarItemClickEventArgs
     {
-        public ASPxGridViewToolbarItemClickEventArgs(GridViewToolbarItem item) { Item = item; }
-        public GridViewToolbarItem Item { get; private set; }
+        public ASPxGridViewToolbarItemClickEventArgs(GridViewToolbarItem item) : base(item) { }
     }
 }
