@@ -42,12 +42,17 @@ public class Site
         return Html = Last.Content.ReadAsStringAsync().Result;
     }
 
-    /// <summary>A postback to the grid on the last page, as its toolbar or client object makes it, with the row the user focused.</summary>
-    public string Grid(string url, string argument, int focused = 0)
+    /// <summary>A postback raised by the control whose name ends with target (its client object or a link posts it), with more form fields.</summary>
+    public string Event(string url, string target, string argument, IDictionary<string, string> fields = null)
     {
-        string grid = Regex.Match(Html, "__doPostBack\\((?:&#39;|')([^&']*ASPxGridView1)(?:&#39;|')").Groups[1].Value;
-        return Post(url, new Dictionary<string, string> { ["__EVENTTARGET"] = grid, ["__EVENTARGUMENT"] = argument, [grid + "$FR"] = focused.ToString() });
+        string name = Regex.Match(Html, "__doPostBack\\((?:&#39;|')([^&']*" + Regex.Escape(target) + ")(?:&#39;|')").Groups[1].Value;
+        var form = new Dictionary<string, string>(fields ?? new Dictionary<string, string>()) { ["__EVENTTARGET"] = name, ["__EVENTARGUMENT"] = argument };
+        return Post(url, form);
     }
+
+    /// <summary>A postback to the grid on the last page, as its toolbar or client object makes it, with the row the user focused.</summary>
+    public string Grid(string url, string argument, int focused = 0, string grid = "ASPxGridView1") =>
+        Event(url, grid, argument, new Dictionary<string, string> { [Field(grid + "$FR")] = focused.ToString() });
 
     public byte[] Bytes => Last.Content.ReadAsByteArrayAsync().Result;
 

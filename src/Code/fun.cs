@@ -274,8 +274,15 @@ where b.item_id::text=@p0 and substring(a.tr_type::text,1,1)='2' and a.is_back=0
  when substring(a.tr_type::text,1,1)='3' and a.is_back=0 and c.id=a.to_br_id then b.qty_pr*b.u_val*b.c_val
  else 0 end)::numeric,2)::float8 item_qty
 from bills a,bill_transactions_v b,branches c where a.id=b.bill_id and (c.id=a.br_id or c.id=a.to_br_id) group by b.item_id,c.id");
-            if (dt != null && session != null)
-                session["item_balance"] = dt;
+            if (dt == null || session == null)
+                return;
+            try
+            {
+                // Worker threads of one request write the session at once.
+                lock (session.SyncRoot)
+                    session["item_balance"] = dt;
+            }
+            catch (Exception ex) { log_error(ex, "item_balance"); }
         }
 
         /// <summary>Writes the exporter's grid rows to the response as a landscape PDF file named by the title.</summary>

@@ -1331,6 +1331,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             (ASPxGridView1.JSProperties)["cpHasErrors"] = true;
             (ASPxGridView1.JSProperties)["cpAddAccount"] = true;
             (ASPxGridView1.JSProperties)["cpCusName"] = e.NewValues["item_id"].ToString();
+            return;
         }
         if ((Session["tr_type"] != null && Session["tr_type"].ToString() == "11"))
         {

@@ -631,6 +631,8 @@ namespace DevExpress.Web
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            if (DropDownStyle == "DropDown")
+                return;
             if (Value == null)
                 writer.Write("<option value=\"\"></option>");
             foreach (ListEditItem item in Items)
@@ -641,7 +643,7 @@ namespace DevExpress.Web
         protected override void Render(HtmlTextWriter writer)
         {
             base.Render(writer);
-            if (DropDownStyle == "DropDown")
+            if (DropDownStyle == "DropDown" && Visible)
             {
                 writer.Write("<datalist id=\"" + ClientID + "_items\">");
                 foreach (ListEditItem item in Items)
@@ -665,19 +667,146 @@ namespace DevExpress.Web
         public string Caption { get; set; }
     }
 
-    public class LayoutItem : LayoutItemBase
+    public class LayoutItemCollection : List<LayoutItemBase> { }
+
+    public class LayoutGroup : LayoutItemBase
     {
-        public string FieldName { get; set; }
+        readonly LayoutItemCollection items = new LayoutItemCollection();
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public LayoutItemCollection Items { get { return items; } }
     }
 
+    public class LayoutItemNestedControlContainer : ContentControl { }
+    public class LayoutItemNestedControlCollection : List<LayoutItemNestedControlContainer> { }
+
+    public class LayoutItem : LayoutItemBase
+    {
+        readonly LayoutItemNestedControlCollection controls = new LayoutItemNestedControlCollection();
+        public string FieldName { get; set; }
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public LayoutItemNestedControlCollection LayoutItemNestedControlCollection { get { return controls; } }
+    }
+
+    /// <summary>A form of captioned items and groups; DataBind puts the data source's first row into each item's editor by FieldName.</summary>
     public class ASPxFormLayout : ASPxWebControl
     {
         readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
-        readonly List<LayoutItemBase> items = new List<LayoutItemBase>();
+        readonly LayoutItemCollection items = new LayoutItemCollection();
         public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public LayoutItemCollection Items { get { return items; } }
         public string DataSourceID { get; set; }
-        public LayoutItemBase FindItemOrGroupByName(string name) { return items.Find(i => i.Name == name); }
         public event LayoutItemDataBoundEventHandler LayoutItemDataBound;
         protected virtual void OnLayoutItemDataBound(LayoutItemDataBoundEventArgs e) { if (LayoutItemDataBound != null) LayoutItemDataBound(this, e); }
+
+        IEnumerable<LayoutItemBase> All(LayoutItemCollection list)
+        {
+            foreach (LayoutItemBase item in list)
+            {
+                yield return item;
+                if (item is LayoutGroup)
+                    foreach (LayoutItemBase inner in All(((LayoutGroup)item).Items))
+                        yield return inner;
+            }
+        }
+
+        public LayoutItemBase FindItemOrGroupByName(string name)
+        {
+            foreach (LayoutItemBase item in All(items))
+                if (item.Name == name)
+                    return item;
+            return null;
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            foreach (LayoutItemBase item in All(items))
+                if (item is LayoutItem)
+                    foreach (LayoutItemNestedControlContainer c in ((LayoutItem)item).LayoutItemNestedControlCollection)
+                        Controls.Add(c);
+            base.OnInit(e);
+        }
+
+        static ASPxEditBase Editor(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                ASPxEditBase editor = child as ASPxEditBase ?? Editor(child);
+                if (editor != null)
+                    return editor;
+            }
+            return null;
+        }
+
+        public override void DataBind()
+        {
+            OnDataBinding(EventArgs.Empty);
+            System.Collections.IEnumerable rows = null;
+            if (!string.IsNullOrEmpty(DataSourceID))
+                ((IDataSource)NamingContainer.FindControl(DataSourceID)).GetView("").Select(DataSourceSelectArguments.Empty, data => rows = data);
+            object row = null;
+            if (rows != null)
+                foreach (object r in rows) { row = r; break; }
+            foreach (LayoutItemBase item in All(items))
+            {
+                LayoutItem layoutItem = item as LayoutItem;
+                if (layoutItem == null)
+                    continue;
+                if (row != null && !string.IsNullOrEmpty(layoutItem.FieldName))
+                    foreach (LayoutItemNestedControlContainer c in layoutItem.LayoutItemNestedControlCollection)
+                    {
+                        ASPxEditBase editor = Editor(c);
+                        if (editor != null)
+                        {
+                            object value = DataBinder.Eval(row, layoutItem.FieldName);
+                            editor.Value = value is DBNull ? null : value;
+                        }
+                    }
+                OnLayoutItemDataBound(new LayoutItemDataBoundEventArgs(layoutItem));
+            }
+        }
+
+        protected override object SaveViewState()
+        {
+            List<string> captions = new List<string>();
+            foreach (LayoutItemBase item in All(items))
+                captions.Add(item.Caption);
+            return new Pair(base.SaveViewState(), captions.ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            Pair state = (Pair)savedState;
+            base.LoadViewState(state.First);
+            string[] captions = (string[])state.Second;
+            int i = 0;
+            foreach (LayoutItemBase item in All(items))
+                if (i < captions.Length)
+                    item.Caption = captions[i++];
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            Render(writer, items);
+        }
+
+        void Render(HtmlTextWriter writer, LayoutItemCollection list)
+        {
+            foreach (LayoutItemBase item in list)
+            {
+                string caption = System.Web.HttpUtility.HtmlEncode(item.Caption);
+                if (item is LayoutGroup)
+                {
+                    writer.Write("<fieldset><legend>" + caption + "</legend>");
+                    Render(writer, ((LayoutGroup)item).Items);
+                    writer.Write("</fieldset>");
+                    continue;
+                }
+                writer.Write("<div class=\"layout-item\"><label>" + caption + "</label> ");
+                foreach (LayoutItemNestedControlContainer c in ((LayoutItem)item).LayoutItemNestedControlCollection)
+                    c.RenderControl(writer);
+                writer.Write("</div>");
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -59,6 +60,7 @@ namespace DevExpress.Web
         public string DataSourceID { get; set; }
         public string TextField { get; set; }
         public string ValueField { get; set; }
+        public string DropDownStyle { get; set; }
         [TypeConverter(typeof(TypeNameConverter))]
         public Type ValueType { get; set; }
         readonly ClientSideEvents clientSideEvents = new ClientSideEvents();
@@ -267,7 +269,22 @@ namespace DevExpress.Web
                     return ((GridViewDetailRowTemplateContainer)c).KeyValue;
             return null;
         }
-        public object GetTotalSummaryValue(ASPxSummaryItem item) { throw new NotImplementedException(); }
+        /// <summary>The summary of the item's field over the bound rows (Sum, Count, Min, Max or Average).</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            List<double> values = new List<double>();
+            for (int i = 0; i < Rows.Count; i++)
+                if (!(Rows[i][item.FieldName] is DBNull))
+                    values.Add(Convert.ToDouble(Rows[i][item.FieldName]));
+            switch (item.SummaryType)
+            {
+                case "Count": return values.Count;
+                case "Min": return values.Count == 0 ? 0 : values.Min();
+                case "Max": return values.Count == 0 ? 0 : values.Max();
+                case "Average": return values.Count == 0 ? 0 : values.Average();
+                default: return values.Sum();
+            }
+        }
 
         public event ASPxGridViewToolbarItemClickEventHandler ToolbarItemClick;
         public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
@@ -321,6 +338,8 @@ namespace DevExpress.Web
             }
             else if (kind == "update")
                 UpdateEdit();
+            else if (kind == "batch")
+                BatchUpdateRows();
             else if (kind == "cancel")
                 CancelEdit();
             else if (kind == "detail")
@@ -360,7 +379,7 @@ namespace DevExpress.Web
             if (e.DisplayText != null)
                 return e.DisplayText;
             GridViewDataComboBoxColumn combo = column as GridViewDataComboBoxColumn;
-            ListEditItem item = combo == null ? null : combo.PropertiesComboBox.Items.FindByValue(value);
+            ListEditItem item = combo == null ? null : ComboItems(combo).FindByValue(value);
             if (item != null)
                 return item.Text;
             return value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value);
@@ -379,7 +398,7 @@ namespace DevExpress.Web
         /// <summary>Keeps what the code set on columns and toolbar items across postbacks.</summary>
         protected override object SaveViewState()
         {
-            return new Triplet(new Pair(base.SaveViewState(), SaveEditState()), columns.ConvertAll(c => c.Visible).ToArray(),
+            return new Triplet(new Pair(base.SaveViewState(), SaveEditState()), columns.ConvertAll(c => new bool[] { c.Visible, c is GridViewDataColumn && ((GridViewDataColumn)c).ReadOnly }).ToArray(),
                 ToolbarItems.ConvertAll(i => new object[] { i.ClientVisible, i.Visible, i.Text }).ToArray());
         }
 
@@ -388,9 +407,13 @@ namespace DevExpress.Web
             Triplet state = (Triplet)savedState;
             base.LoadViewState(((Pair)state.First).First);
             LoadEditState(((Pair)state.First).Second);
-            bool[] visible = (bool[])state.Second;
-            for (int i = 0; i < visible.Length && i < columns.Count; i++)
-                columns[i].Visible = visible[i];
+            bool[][] saved = (bool[][])state.Second;
+            for (int i = 0; i < saved.Length && i < columns.Count; i++)
+            {
+                columns[i].Visible = saved[i][0];
+                if (columns[i] is GridViewDataColumn)
+                    ((GridViewDataColumn)columns[i]).ReadOnly = saved[i][1];
+            }
             object[] items = (object[])state.Third;
             List<GridViewToolbarItem> all = ToolbarItems;
             for (int i = 0; i < items.Length && i < all.Count; i++)
@@ -434,7 +457,7 @@ namespace DevExpress.Web
             RenderEditForm(writer);
             List<GridViewDataColumn> visible = VisibleDataColumns;
             writer.Write("<table border=\"1\"><tr>");
-            if (templates.DetailRow != null)
+            if (templates.DetailRow != null || Batch)
                 writer.Write("<th></th>");
             foreach (GridViewDataColumn c in visible)
                 writer.Write("<th>" + HttpUtility.HtmlEncode(c.Caption ?? c.FieldName) + "</th>");
@@ -447,12 +470,22 @@ namespace DevExpress.Web
                     + (string.IsNullOrEmpty(ClientSideEvents.RowDblClick) ? "" : " ondblclick=\"" + HttpUtility.HtmlAttributeEncode("document.getElementById('" + focused + "').value=" + i + ";(" + ClientSideEvents.RowDblClick + ")(window['" + ClientName + "'],{});") + "\"")
                     + ">");
                 RenderDetailButton(writer, i);
+                if (Batch)
+                    writer.Write("<td><input type=\"checkbox\" name=\"" + UniqueID + "$del" + HttpUtility.HtmlAttributeEncode(Convert.ToString(Rows[i][KeyFieldName])) + "\" /></td>");
                 foreach (GridViewDataColumn c in visible)
-                    writer.Write("<td>" + HttpUtility.HtmlEncode(GetDisplayText(i, c)) + "</td>");
+                    if (Batch && Editable(c))
+                        RenderBatchCell(writer, Convert.ToString(Rows[i][KeyFieldName]), c, Rows[i][c.FieldName]);
+                    else
+                        writer.Write("<td>" + HttpUtility.HtmlEncode(GetDisplayText(i, c)) + "</td>");
                 writer.Write("</tr>");
                 RenderDetailRow(writer, i, visible.Count + 1);
             }
+            RenderBatchNewRow(writer, visible);
             writer.Write("</table>");
+            if (Batch)
+                writer.Write("<button type=\"button\" name=\"batch\" onclick=\"" + HttpUtility.HtmlAttributeEncode(PostBackScript("batch")) + "\">حفظ التغييرات</button>");
+            foreach (ASPxSummaryItem item in totalSummary)
+                writer.Write("<span class=\"summary\" data-tag=\"" + HttpUtility.HtmlAttributeEncode(item.Tag) + "\">" + HttpUtility.HtmlEncode(Convert.ToString(GetTotalSummaryValue(item), System.Globalization.CultureInfo.InvariantCulture)) + "</span> ");
             RenderClientObject(writer, "PerformCallback:function(p){__doPostBack('" + UniqueID + "','cb|'+p);},"
                 + "SetVisible:function(v){document.getElementById('" + ClientID + "').style.display=v?'':'none';},"
                 + "GetEditValue:function(f){var e=document.getElementsByName('" + UniqueID + "$ed_'+f)[0];return e?e.value:null;}", raised);
