@@ -12,12 +12,6 @@
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_curr" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
     SelectCommand="select id, name from currencies order by id"></asp:SqlDataSource>
-<asp:SqlDataSource ID="SqlDataSource_accounts" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
-    SelectCommand="select id, name from customers where comp_id = @comp_id order by name">
-    <SelectParameters>
-        <asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" />
-    </SelectParameters>
-</asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_branches" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
     SelectCommand="select id, name from branches where comp_id = @comp_id and is_active = 1 order by id">
     <SelectParameters>
@@ -91,7 +85,7 @@
                     <dx:LayoutItem Caption="الحساب" FieldName="cus_id">
                         <LayoutItemNestedControlCollection>
                             <dx:LayoutItemNestedControlContainer runat="server">
-                                <dx:ASPxComboBox ID="cus_name" runat="server" DropDownStyle="DropDown" DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.Int32" OnItemsRequestedByFilterCondition="ASPxComboBox_OnItemsRequestedByFilterCondition_SQL" OnItemRequestedByValue="ASPxComboBox_OnItemRequestedByValue_SQL" OnButtonClick="cus_name_ButtonClick" />
+                                <dx:ASPxComboBox ID="cus_name" runat="server" DropDownStyle="DropDown" TextField="acc_name" ValueField="id" ValueType="System.Int32" OnItemsRequestedByFilterCondition="ASPxComboBox_OnItemsRequestedByFilterCondition_SQL" OnItemRequestedByValue="ASPxComboBox_OnItemRequestedByValue_SQL" OnButtonClick="cus_name_ButtonClick" />
                             </dx:LayoutItemNestedControlContainer>
                         </LayoutItemNestedControlCollection>
                     </dx:LayoutItem>

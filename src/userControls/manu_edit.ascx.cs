@@ -547,6 +547,7 @@ where comp_id={0} and tr_type='{1}'",
         o[7] = comp_id;
         o[10] = user_id;
         o[11] = Session["session_id"];
+        o[12] = 0;
 
         string s = string.Format(@"insert into items_temp(item_id,item_type_id,qty,qty_t,price,curr_id,remark,unit_id,u_val,
 base_unit,qty_pr,tax_id,t_val,
@@ -579,6 +580,7 @@ get_tax_value({5},{2}*{3}),
         o[7] = comp_id;
         o[10] = user_id;
         o[11] = Session["session_id"];
+        o[12] = 0;
         o[16] = Keys["id"];
         o[17] = NewValues["selected"];
 
@@ -1047,7 +1049,7 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
                 Session["bill3_tr_id"] = tr_id.Text;
                 DB.fun db3 = define_db3();
 
-                DataTable dt3 = get_item_order_balance(tr_id.Text,"-1", comp_id);
+                DataTable dt3 = get_item_order_balance(tr_id.Text, Convert.ToString(br_name.Value), comp_id);
                
                 if (dt3 != null && dt3.Rows.Count > 0)
                 {

@@ -492,8 +492,17 @@ namespace DevExpress.Web
     {
         readonly ListEditItemCollection items = new ListEditItemCollection();
         bool bound;
+        /// <summary>The items; a list with a DataSourceID binds them the first time they are asked for.</summary>
         [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ListEditItemCollection Items { get { return items; } }
+        public ListEditItemCollection Items
+        {
+            get
+            {
+                if (!bound && items.Count == 0 && !string.IsNullOrEmpty(DataSourceID) && NamingContainer != null)
+                    DataBind();
+                return items;
+            }
+        }
         public object DataSource { get; set; }
         public string DataSourceID { get; set; }
         public string TextField { get; set; }
@@ -503,14 +512,27 @@ namespace DevExpress.Web
 
         public virtual int SelectedIndex
         {
-            get { ListEditItem item = items.FindByValue(Value); return item == null ? -1 : items.IndexOf(item); }
-            set { Value = value >= 0 && value < items.Count ? items[value].Value : null; }
+            get { ListEditItem item = Items.FindByValue(Value); return item == null ? -1 : items.IndexOf(item); }
+            set { Value = value >= 0 && value < Items.Count ? items[value].Value : null; }
         }
 
+        /// <summary>The selected item's text; a text no item has is kept as it is, and becomes the value only of an editor without one.</summary>
         public override string Text
         {
-            get { ListEditItem item = items.FindByValue(Value); return item != null ? item.Text : base.Text; }
-            set { ListEditItem item = items.FindByText(value); Value = item != null ? item.Value : value; }
+            get
+            {
+                ListEditItem item = Items.FindByValue(Value);
+                return item != null ? item.Text : (string)ViewState["CustomText"] ?? base.Text;
+            }
+            set
+            {
+                ListEditItem item = Items.FindByText(value);
+                ViewState["CustomText"] = item == null ? value : null;
+                if (item != null)
+                    Value = item.Value;
+                else if (Value == null)
+                    Value = value;
+            }
         }
 
         protected object Typed(object value)
@@ -523,7 +545,8 @@ namespace DevExpress.Web
 
         protected internal override void SetPostedText(string posted)
         {
-            ListEditItem item = items.FindByValue(posted) ?? items.FindByText(posted);
+            ListEditItem item = Items.FindByValue(posted) ?? items.FindByText(posted);
+            ViewState["CustomText"] = null;
             Value = item != null ? item.Value : posted == "" ? null : Typed(posted);
         }
 
@@ -548,13 +571,6 @@ namespace DevExpress.Web
         }
 
         public void DataBindItems() { DataBind(); }
-
-        protected override void OnPreRender(EventArgs e)
-        {
-            if (!bound && items.Count == 0 && !string.IsNullOrEmpty(DataSourceID))
-                DataBind();
-            base.OnPreRender(e);
-        }
 
         protected override object SaveViewState()
         {
@@ -610,6 +626,15 @@ namespace DevExpress.Web
             OnCallback(new CallbackEventArgsBase(eventArgument));
         }
 
+        /// <summary>Asks the page for the items (as the dropdown does when it opens), then for the item of a value they lack.</summary>
+        protected override void OnPreRender(EventArgs e)
+        {
+            OnItemsRequestedByFilterCondition(new ListEditItemsRequestedByFilterConditionEventArgs("", 0, 100));
+            if (Value != null && Items.FindByValue(Value) == null)
+                OnItemRequestedByValue(new ListEditItemRequestedByValueEventArgs(Value));
+            base.OnPreRender(e);
+        }
+
         protected override HtmlTextWriterTag TagKey { get { return DropDownStyle == "DropDown" ? HtmlTextWriterTag.Input : HtmlTextWriterTag.Select; } }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -635,6 +660,8 @@ namespace DevExpress.Web
                 return;
             if (Value == null)
                 writer.Write("<option value=\"\"></option>");
+            else if (Items.FindByValue(Value) == null)
+                writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Convert.ToString(Value)) + "\" selected=\"selected\">" + System.Web.HttpUtility.HtmlEncode(Text) + "</option>");
             foreach (ListEditItem item in Items)
                 writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Convert.ToString(item.Value)) + "\""
                     + (item.Value != null && Value != null && item.Value.ToString() == Value.ToString() ? " selected=\"selected\"" : "") + ">" + System.Web.HttpUtility.HtmlEncode(item.Text) + "</option>");
