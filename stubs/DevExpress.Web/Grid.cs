@@ -260,7 +260,10 @@ namespace DevExpress.Web
             return Array.ConvertAll(fieldNames, f => row[f]);
         }
 
-        public object GetRowValuesByKeyValue(object keyValue, params string[] fieldNames) { throw new NotImplementedException(); }
+        public object GetRowValuesByKeyValue(object keyValue, params string[] fieldNames)
+        {
+            return GetRowValues(IndexOfKey(keyValue), fieldNames);
+        }
         /// <summary>The key of the master row whose detail row holds this grid.</summary>
         public object GetMasterRowKeyValue()
         {
