@@ -194,7 +194,6 @@ namespace DevExpress.Web
         readonly ASPxSummaryItemCollection totalSummary = new ASPxSummaryItemCollection();
         readonly GridViewTemplates templates = new GridViewTemplates();
         readonly GridViewDetailRows detailRows;
-        readonly ClientSideEvents gridEvents = new ClientSideEvents();
         DataView rows;
         bool raised;
 
@@ -439,11 +438,6 @@ namespace DevExpress.Web
             Page.ClientScript.GetPostBackEventReference(this, "");
         }
 
-        string PostBack(string argument)
-        {
-            return HttpUtility.HtmlAttributeEncode("__doPostBack('" + UniqueID + "','" + argument.Replace("'", "\\'") + "')");
-        }
-
         protected override void RenderContents(HtmlTextWriter writer)
         {
             string focused = ClientID + "_FR";
@@ -454,7 +448,7 @@ namespace DevExpress.Web
                 foreach (GridViewToolbarItem item in toolbar.Items)
                     if (item.Visible)
                         writer.Write("<button type=\"button\" name=\"" + HttpUtility.HtmlAttributeEncode(item.Name) + "\"" + (item.ClientVisible ? "" : " style=\"display:none\"")
-                            + " onclick=\"" + PostBack("toolbar|" + item.Name) + "\">" + HttpUtility.HtmlEncode(item.Text) + "</button>");
+                            + " onclick=\"" + HttpUtility.HtmlAttributeEncode(PostBackScript("toolbar|" + item.Name)) + "\">" + HttpUtility.HtmlEncode(item.Text) + "</button>");
                 writer.Write("</div>");
             }
             RenderEditForm(writer);
