@@ -45,6 +45,28 @@ namespace DevExpress.Web
         }
     }
 
+    /// <summary>A menu whose items come from the XmlDataSource named by DataSourceID; one not bound by the page's code binds itself, as a data-bound control does.</summary>
+    public abstract class DataBoundMenu : ASPxWebControl
+    {
+        protected bool Bound;
+        public string DataSourceID { get; set; }
+
+        /// <summary>The data source's root element, or null when there is none; the menu counts as bound from then on.</summary>
+        protected XmlElement BindRoot()
+        {
+            XmlElement root = MenuData.Root(this, DataSourceID);
+            Bound |= root != null;
+            return root;
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            if (!Bound)
+                DataBind();
+            base.OnPreRender(e);
+        }
+    }
+
     public class ItemFont
     {
         public bool Bold { get; set; }
@@ -80,22 +102,11 @@ namespace DevExpress.Web
         public MenuItem Item { get; private set; }
     }
 
-    public class ASPxMenu : ASPxWebControl
+    public class ASPxMenu : DataBoundMenu
     {
-        bool bound;
-
-        /// <summary>A menu not bound by the page's code binds itself, as a data-bound control does.</summary>
-        protected override void OnPreRender(EventArgs e)
-        {
-            if (!bound)
-                DataBind();
-            base.OnPreRender(e);
-        }
-
         readonly MenuItemCollection items = new MenuItemCollection();
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public MenuItemCollection Items { get { return items; } }
-        public string DataSourceID { get; set; }
         public event MenuItemEventHandler ItemClick;
         public event MenuItemEventHandler ItemDataBound;
         protected virtual void OnItemClick(MenuItemEventArgs e) { if (ItemClick != null) ItemClick(this, e); }
@@ -104,10 +115,9 @@ namespace DevExpress.Web
         /// <summary>Builds the items from the data source, raising ItemDataBound for each.</summary>
         public override void DataBind()
         {
-            XmlElement root = MenuData.Root(this, DataSourceID);
+            XmlElement root = BindRoot();
             if (root == null)
                 return;
-            bound = true;
             items.Clear();
             foreach (XmlElement e in MenuData.Children(root))
             {
@@ -127,7 +137,7 @@ namespace DevExpress.Web
         {
             Pair pair = (Pair)savedState;
             base.LoadViewState(pair.First);
-            bound = true;
+            Bound = true;
             items.Clear();
             foreach (object[] i in (List<object[]>)pair.Second)
             {
@@ -180,18 +190,8 @@ namespace DevExpress.Web
         public NavBarItem Item { get; private set; }
     }
 
-    public class ASPxNavBar : ASPxWebControl
+    public class ASPxNavBar : DataBoundMenu
     {
-        bool bound;
-
-        /// <summary>A menu not bound by the page's code binds itself, as a data-bound control does.</summary>
-        protected override void OnPreRender(EventArgs e)
-        {
-            if (!bound)
-                DataBind();
-            base.OnPreRender(e);
-        }
-
         readonly NavBarGroupCollection groups = new NavBarGroupCollection();
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public NavBarGroupCollection Groups { get { return groups; } }
@@ -206,7 +206,6 @@ namespace DevExpress.Web
                 return all;
             }
         }
-        public string DataSourceID { get; set; }
         public NavBarGroup ActiveGroup { get; set; }
         public NavBarItem SelectedItem { get; set; }
         public event NavBarItemEventHandler ItemClick;
@@ -219,10 +218,9 @@ namespace DevExpress.Web
         /// <summary>Builds the groups and items from the data source, raising ItemDataBound for each item, then DataBound.</summary>
         public override void DataBind()
         {
-            XmlElement root = MenuData.Root(this, DataSourceID);
+            XmlElement root = BindRoot();
             if (root == null)
                 return;
-            bound = true;
             groups.Clear();
             foreach (XmlElement g in MenuData.Children(root))
             {
@@ -250,7 +248,7 @@ namespace DevExpress.Web
         {
             Pair pair = (Pair)savedState;
             base.LoadViewState(pair.First);
-            bound = true;
+            Bound = true;
             groups.Clear();
             foreach (object[] g in (List<object[]>)pair.Second)
             {
@@ -298,21 +296,10 @@ namespace DevExpress.Web.Bootstrap
         public BootstrapMenuItem Item { get; private set; }
     }
 
-    public class BootstrapMenu : ASPxWebControl
+    public class BootstrapMenu : DataBoundMenu
     {
-        bool bound;
-
-        /// <summary>A menu not bound by the page's code binds itself, as a data-bound control does.</summary>
-        protected override void OnPreRender(EventArgs e)
-        {
-            if (!bound)
-                DataBind();
-            base.OnPreRender(e);
-        }
-
         readonly List<BootstrapMenuItem> items = new List<BootstrapMenuItem>();
         public List<BootstrapMenuItem> Items { get { return items; } }
-        public string DataSourceID { get; set; }
         public event BootstrapMenuItemEventHandler ItemClick;
         public event BootstrapMenuItemEventHandler ItemDataBound;
         protected virtual void OnItemClick(BootstrapMenuItemEventArgs e) { if (ItemClick != null) ItemClick(this, e); }
@@ -321,10 +308,9 @@ namespace DevExpress.Web.Bootstrap
         /// <summary>Builds the items from the data source, raising ItemDataBound for each.</summary>
         public override void DataBind()
         {
-            XmlElement root = MenuData.Root(this, DataSourceID);
+            XmlElement root = BindRoot();
             if (root == null)
                 return;
-            bound = true;
             items.Clear();
             foreach (XmlElement e in MenuData.Children(root))
             {
