@@ -78,13 +78,14 @@ public class AccountTests
     }
 
     [Fact]
-    public void A_new_branch_is_added_active()
+    public void A_new_branch_is_added_active_under_its_own_company_while_another_is_open()
     {
-        Site.Scalar("delete from branches where name='فرع الاختبار'");
+        Site.Scalar("delete from branches where name='فرع الاختبار'; insert into companies(name) select 'شركة ثانية' where not exists(select 1 from companies where name='شركة ثانية')");
         var site = Site.Admin();
         site.Get("pages/comp_branch.aspx");
         site.Grid("pages/comp_branch.aspx", "detail|1");
-        string branches = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*ASPxGridView2)&#39;").Groups[1].Value;
+        site.Grid("pages/comp_branch.aspx", "detail|" + Site.Scalar("select id from companies where name='شركة ثانية'"));
+        string branches = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*dr1\\$ASPxGridView2)&#39;").Groups[1].Value;
         site.Post("pages/comp_branch.aspx", new Dictionary<string, string> { ["__EVENTTARGET"] = branches, ["__EVENTARGUMENT"] = "toolbar|New" });
         site.Post("pages/comp_branch.aspx", new Dictionary<string, string> { [Editor(site, "name")] = "فرع الاختبار", ["__EVENTTARGET"] = branches, ["__EVENTARGUMENT"] = "update" });
         Assert.Equal(1, Site.Scalar("select is_active from branches where name='فرع الاختبار' and comp_id=1"));

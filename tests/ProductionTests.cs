@@ -53,6 +53,18 @@ public class ProductionTests
         Assert.Contains("data-tag=\"C1_Sum\">50<", site.Html);
     }
 
+    [Theory]
+    [InlineData("pages/add_design.aspx?id=0&t=41")]
+    [InlineData("pages/add_manu.aspx?id=0&t=42")]
+    public void Saving_a_new_document_with_the_product_left_empty_marks_the_product(string page)
+    {
+        var site = Site.Admin();
+        site.Get(page);
+        site.Event(page, "ASPxCallbackPanel1", "1");
+        Assert.Equal(System.Net.HttpStatusCode.OK, site.Last.StatusCode);
+        Assert.Matches("name=\"[^\"]*\\$cus_name\"[^>]*/><span class=\"error\"[^>]*>\\*</span>", site.Html);
+    }
+
     [Fact]
     public void An_order_opened_from_a_design_has_its_lines_scaled_to_the_order_quantity()
     {

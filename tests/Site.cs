@@ -30,12 +30,48 @@ public class Site
     /// <summary>The name of the form field whose name ends with the given control id.</summary>
     public string Field(string id) => Regex.Match(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Groups[1].Value;
 
-    /// <summary>Posts the page's form back as a browser does: its hidden fields, then the given fields.</summary>
+    const string Attributes = "((?:[^>\"]|\"[^\"]*\")*)";
+
+    static Dictionary<string, string> Attrs(string tag)
+    {
+        var a = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(tag, "([\\w-]+)=\"([^\"]*)\""))
+            a[m.Groups[1].Value.ToLowerInvariant()] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        return a;
+    }
+
+    /// <summary>
+    /// Posts the page's form back as a browser does: every enabled input with its value (check boxes
+    /// and radio buttons only when checked, no buttons or files), every select with its selected
+    /// option (else its first), every textarea, then the given fields over them.
+    /// </summary>
     public string Post(string url, IDictionary<string, string> fields)
     {
         var form = new Dictionary<string, string>();
-        foreach (Match m in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-            form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        foreach (Match m in Regex.Matches(Html, "<input\\b" + Attributes + ">"))
+        {
+            var a = Attrs(m.Groups[1].Value);
+            string type = a.GetValueOrDefault("type", "text").ToLowerInvariant();
+            if (!a.ContainsKey("name") || a.ContainsKey("disabled") || type is "submit" or "button" or "image" or "reset" or "file"
+                || type is "checkbox" or "radio" && !a.ContainsKey("checked"))
+                continue;
+            form[a["name"]] = a.GetValueOrDefault("value", type is "checkbox" or "radio" ? "on" : "");
+        }
+        foreach (Match m in Regex.Matches(Html, "<select\\b" + Attributes + ">(.*?)</select>", RegexOptions.Singleline))
+        {
+            var a = Attrs(m.Groups[1].Value);
+            var options = Regex.Matches(m.Groups[2].Value, "<option\\b" + Attributes + ">([^<]*)").Select(o => (Attrs(o.Groups[1].Value), WebUtility.HtmlDecode(o.Groups[2].Value))).ToList();
+            if (!a.ContainsKey("name") || a.ContainsKey("disabled") || options.Count == 0)
+                continue;
+            var (option, text) = options.FirstOrDefault(o => o.Item1.ContainsKey("selected"), options[0]);
+            form[a["name"]] = option.GetValueOrDefault("value", text);
+        }
+        foreach (Match m in Regex.Matches(Html, "<textarea\\b" + Attributes + ">(.*?)</textarea>", RegexOptions.Singleline))
+        {
+            var a = Attrs(m.Groups[1].Value);
+            if (a.ContainsKey("name") && !a.ContainsKey("disabled"))
+                form[a["name"]] = WebUtility.HtmlDecode(m.Groups[2].Value.StartsWith('\n') ? m.Groups[2].Value[1..] : m.Groups[2].Value);
+        }
         foreach (var f in fields)
             form[f.Key] = f.Value;
         Last = Http.PostAsync(url, new FormUrlEncodedContent(form)).Result;

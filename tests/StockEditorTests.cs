@@ -53,14 +53,18 @@ public class StockEditorTests
     }
 
     [Fact]
-    public void Lines_are_added_changed_and_deleted_in_the_session_buffer_with_the_totals()
+    public void Lines_are_changed_added_and_deleted_one_at_a_time_in_the_session_buffer_with_the_totals()
     {
         var site = OpenIssue();
         string line = Line(site);
-        site.Event(Editor, "ASPxGridView1", "batch", new Dictionary<string, string> {
-            [Cell(site, line, "qty")] = "4", [Cell(site, "new", "item_id")] = "صنف أول", [Cell(site, "new", "unit_id")] = "كرتون", [Cell(site, "new", "qty")] = "1", [Cell(site, "new", "item_price")] = "120" });
+        site.Event(Editor, "ASPxGridView1", "batch", new Dictionary<string, string> { [Cell(site, line, "qty")] = "4" });
         string session = (string)Site.Scalar("select session_id from items_temp where no_=@p0", int.Parse(line));
         Assert.Equal(4m, Site.Scalar("select qty from items_temp where no_=@p0", int.Parse(line)));
+        Assert.Equal(1L, Site.Scalar("select count(*) from items_temp where session_id=@p0", session));
+        Assert.Equal("40", Sum(site, "C1_Sum"));
+
+        site.Event(Editor, "ASPxGridView1", "batch", new Dictionary<string, string> {
+            [Cell(site, "new", "item_id")] = "صنف أول", [Cell(site, "new", "unit_id")] = "كرتون", [Cell(site, "new", "qty")] = "1", [Cell(site, "new", "item_price")] = "120" });
         Assert.Equal(12m, Site.Scalar("select u_val from items_temp where session_id=@p0 and qty=1", session));
         Assert.Equal("160", Sum(site, "C1_Sum"));
 
@@ -130,7 +134,9 @@ public class StockEditorTests
         Assert.Contains("\"cpAddAccount\":true", site.Html);
         site.Event(Editor, "ASPxCallbackPanel1", "صنف جديد");
         Assert.Equal("صنف جديد", Value(site, "add_item$acc_name_add"));
-        site.Event(Editor, "add_item$ASPxCallbackPanel2", "1", new Dictionary<string, string> { [site.Field("add_item$acc_parent_add")] = "1" });
+        // The type is picked among the options the popup's list renders after these postbacks.
+        string type = Regex.Match(site.Html, "<select[^>]*add_item\\$acc_parent_add\"[^>]*>.*?<option value=\"(\\d+)\">مخزني</option>", RegexOptions.Singleline).Groups[1].Value;
+        site.Event(Editor, "add_item$ASPxCallbackPanel2", "1", new Dictionary<string, string> { [site.Field("add_item$acc_parent_add")] = type });
         Assert.Equal(1L, Site.Scalar("select count(*) from items a join unit_item b on b.item_id=a.id where a.name='صنف جديد' and a.item_type_id=1 and a.comp_id=1"));
     }
 

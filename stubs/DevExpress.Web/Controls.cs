@@ -367,7 +367,7 @@ namespace DevExpress.Web
     }
 
     /// <summary>Base of the editors (what a grid's CellEditorInitialize hands over as e.Editor).</summary>
-    /// <summary>An editor: an input whose posted text becomes its value, with a client object (GetValue, SetValue, GetText).</summary>
+    /// <summary>An editor: an input whose posted text becomes its value (an empty one null), with a client object (GetValue, SetValue, GetText).</summary>
     public class ASPxEditBase : ASPxWebControl, IPostBackDataHandler
     {
         public ASPxEditBase() : base(HtmlTextWriterTag.Input) { }
@@ -386,8 +386,14 @@ namespace DevExpress.Web
         public virtual bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
         {
             string posted = postCollection[UniqueID];
-            if (posted == null || ReadOnly || posted == Text)
+            if (posted == null || ReadOnly)
                 return false;
+            if (posted == Text)
+            {
+                if (posted == "")
+                    Value = null;
+                return false;
+            }
             SetPostedText(posted);
             return true;
         }
@@ -572,9 +578,10 @@ namespace DevExpress.Web
 
         public void DataBindItems() { DataBind(); }
 
+        /// <summary>Keeps the items, bound from the data source first if nothing asked for them yet.</summary>
         protected override object SaveViewState()
         {
-            return new Pair(base.SaveViewState(), items.ConvertAll(i => new Pair(i.Text, i.Value)).ToArray());
+            return new Pair(base.SaveViewState(), Items.ConvertAll(i => new Pair(i.Text, i.Value)).ToArray());
         }
 
         protected override void LoadViewState(object savedState)

@@ -119,11 +119,12 @@ namespace DevExpress.Web
             }
             ASPxDataInsertValues insert = new ASPxDataInsertValues();
             bool filled = false;
-            foreach (System.Collections.DictionaryEntry v in NewRowValues()) insert.NewValues[v.Key] = v.Value;
+            OrderedDictionary init = NewRowValues();
+            foreach (System.Collections.DictionaryEntry v in init) insert.NewValues[v.Key] = v.Value;
             foreach (GridViewDataColumn c in VisibleDataColumns)
                 if (Editable(c) && !string.IsNullOrEmpty(form[CellName("new", c)]))
                 {
-                    filled = true;
+                    filled |= form[CellName("new", c)] != InitText(c, init[c.FieldName]);
                     insert.NewValues[c.FieldName] = Posted(form, "new", c);
                 }
             if (filled)
@@ -149,16 +150,24 @@ namespace DevExpress.Web
             return e.NewValues;
         }
 
+        /// <summary>The text a cell shows for a value: the value, or in a drop-down combo the text of its item.</summary>
+        string InitText(GridViewDataColumn column, object value)
+        {
+            string text = value is DBNull || value == null ? "" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            GridViewDataComboBoxColumn combo = column as GridViewDataComboBoxColumn;
+            ListEditItem item = combo != null && combo.PropertiesComboBox.DropDownStyle == "DropDown" ? ComboItems(combo).FindByValue(text) : null;
+            return item != null ? item.Text : text;
+        }
+
         void RenderBatchCell(HtmlTextWriter writer, string rowKey, GridViewDataColumn column, object value)
         {
             string name = CellName(rowKey, column);
-            string text = batchPosted != null && batchPosted[name] != null ? batchPosted[name] : value is DBNull || value == null ? "" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            string text = batchPosted != null && batchPosted[name] != null ? batchPosted[name] : InitText(column, value);
             writer.Write("<td>");
             GridViewDataComboBoxColumn combo = column as GridViewDataComboBoxColumn;
             if (combo != null && combo.PropertiesComboBox.DropDownStyle == "DropDown")
             {
-                ListEditItem selected = batchPosted != null && batchPosted[name] != null ? null : ComboItems(combo).FindByValue(text);
-                writer.Write("<input type=\"text\" name=\"" + name + "\" list=\"" + ClientID + "_" + column.FieldName + "\" value=\"" + HttpUtility.HtmlAttributeEncode(selected != null ? selected.Text : text) + "\" /><datalist id=\"" + ClientID + "_" + column.FieldName + "\">");
+                writer.Write("<input type=\"text\" name=\"" + name + "\" list=\"" + ClientID + "_" + column.FieldName + "\" value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\" /><datalist id=\"" + ClientID + "_" + column.FieldName + "\">");
                 foreach (ListEditItem item in ComboItems(combo))
                     writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(item.Text) + "\"></option>");
                 writer.Write("</datalist>");

@@ -109,6 +109,8 @@ namespace DevExpress.Web
                 return;
             System.ComponentModel.CancelEventArgs e;
             IDataSource source = string.IsNullOrEmpty(DataSourceID) ? null : (IDataSource)NamingContainer.FindControl(DataSourceID);
+            if (BeforePerformDataSelect != null)
+                BeforePerformDataSelect(this, EventArgs.Empty); // as this grid's own callback does, whatever other grids selected since
             if (newRow)
             {
                 ASPxDataInsertingEventArgs inserting = new ASPxDataInsertingEventArgs(newValues);
