@@ -108,18 +108,50 @@ public class StockEditorTests
     {
         var site = OpenIssue();
         Thread.Sleep(1500);
-        JsonElement Call(string method, object args)
-        {
-            var r = site.Http.PostAsync("pages/add_adj.aspx/" + method, new StringContent(JsonSerializer.Serialize(args), System.Text.Encoding.UTF8, "application/json")).Result;
-            return JsonDocument.Parse(r.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
-        }
-        var qty = Call("ProcessRequest_qty", new { item_id_ = "901", unit_name_ = "حبة", curr_name_ = "0", tr_type_ = "11", is_back_ = false, branch_id_ = "1" });
+        var qty = Call(site, "add_adj", "ProcessRequest_qty", new { item_id_ = "901", unit_name_ = "حبة", curr_name_ = "0", tr_type_ = "11", is_back_ = false, branch_id_ = "1" });
         Assert.Equal("15", qty[0].GetString());
         Assert.Equal("17", qty[1].GetString());
-        var id = Call("ProcessRequest_item_id", new { item_name_ = "صنف ثان" });
+        var id = Call(site, "add_adj", "ProcessRequest_item_id", new { item_name_ = "صنف ثان" });
         Assert.Equal(new[] { "902", "صنف ثان" }, id.EnumerateArray().Select(e => e.GetString()));
-        var units = Call("ProcessRequest_units", new { item_id_ = 901 });
+        var units = Call(site, "add_adj", "ProcessRequest_units", new { item_id_ = 901 });
         Assert.Equal(new[] { "حبة", "كرتون" }, units.EnumerateArray().Select(e => e.GetProperty("name").GetString()));
+    }
+
+    /// <summary>A page method of a page in pages/, called as ASP.NET AJAX calls it; its answer is d.</summary>
+    static JsonElement Call(Site site, string page, string method, object args)
+    {
+        var r = site.Http.PostAsync("pages/" + page + ".aspx/" + method, new StringContent(JsonSerializer.Serialize(args), System.Text.Encoding.UTF8, "application/json")).Result;
+        return JsonDocument.Parse(r.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
+    }
+
+    [Fact]
+    public void An_item_received_in_pieces_and_in_cartons_costs_the_same_per_piece()
+    {
+        Site.Scalar(@"insert into items(id,name,item_type_id,unit_id,comp_id) values(906,'صنف بوحدتين',1,1,1) on conflict do nothing;
+            insert into unit_item values(906,1,1),(906,2,12) on conflict do nothing;
+            delete from bill_transactions where bill_id=9105; delete from bills where id=9105;
+            insert into bills(id,tr_type,date_,amount,bill_no2,br_id,comp_id,user_id,r_user_id,curr_id) values(9105,21,'2026-12-01',480,9105,1,1,1,1,0);
+            insert into bill_transactions(bill_id,item_id,item_type_id,qty,qty_t,qty_pr,cost_price,curr_id,unit_id,u_val,base_unit) values
+              (9105,906,1,20,20,20,15,0,1,1,1),(9105,906,1,1,1,1,15,0,2,12,1)");
+        var site = Site.Admin();
+        Assert.Equal("15", Call(site, "add_adj", "ProcessRequest_qty", new { item_id_ = "906", unit_name_ = "حبة", curr_name_ = "0", tr_type_ = "11", is_back_ = false, branch_id_ = "1" })[0].GetString());
+        Assert.Equal("180", Call(site, "add_design", "ProcessRequest_qty", new { item_id_ = "906", unit_name_ = "كرتون", curr_name_ = "0", tr_type_ = "41", is_back_ = false, branch_id_ = "1", b_tr_id = "0" })[0].GetString());
+    }
+
+    [Fact]
+    public void A_line_added_after_a_discount_is_discounted()
+    {
+        var site = OpenIssue();
+        // The discount field's change marks the document changed in hf_change, then asks the panel to spread it.
+        Assert.Matches("\\$discount\"[^>]*onchange=\"\\(function\\(s, e\\) \\{ hf_change.Set\\(&#39;cbVal&#39;, &#39;1&#39;\\); ASPxCallbackPanel1.PerformCallback\\(&#39;2&#39;\\)", site.Html);
+        Assert.Contains("window['hf_change']", site.Html);
+        site.Event(Editor, "ASPxCallbackPanel1", "2", new Dictionary<string, string> {
+            [site.Field("discount_type")] = "0", [site.Field("discount")] = "10", [site.Field("hf_change")] = "{\"cbVal\":\"1\"}" });
+        site.Event(Editor, "ASPxGridView1", "batch", new Dictionary<string, string> {
+            [Cell(site, "new", "item_id")] = "صنف أول", [Cell(site, "new", "unit_id")] = "كرتون", [Cell(site, "new", "qty")] = "1", [Cell(site, "new", "item_price")] = "120" });
+        Assert.Contains("\"cpHasChnage\":true", site.Html);
+        site.Event(Editor, "ASPxCallbackPanel1", "11");
+        Assert.Equal(12m, Site.Scalar("select d_val from items_temp where session_id=(select session_id from items_temp where no_=@p0) and u_val=12", int.Parse(Line(site))));
     }
 
     [Fact]

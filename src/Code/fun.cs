@@ -220,10 +220,10 @@ namespace DB
             return get_item_cost(item_id, DateTime.Now.ToString("yyyy-MM-dd"), null);
         }
 
-        /// <summary>The item's cost per base unit up to a date: the average price of what came into stock for the company.</summary>
+        /// <summary>The item's cost per base unit up to a date: the value that came into stock for the company over the base units that came in (each line's price is per base unit).</summary>
         public double get_item_cost(string item_id, string date, string comp_id)
         {
-            return to_double(excute_query(@"select COALESCE(sum(b.qty_pr*b.cost_price*COALESCE(e.curr_price,1))/nullif(sum(b.qty_pr*b.u_val),0),0)::text
+            return to_double(excute_query(@"select COALESCE(sum(b.qty_pr*b.u_val*b.cost_price*COALESCE(e.curr_price,1))/nullif(sum(b.qty_pr*b.u_val),0),0)::text
 from bills a join bill_transactions b on a.id=b.bill_id left join bills e on e.id=a.id and e.curr_mod=1
 where b.item_id::text=@p0 and substring(a.tr_type::text,1,1)='2' and a.is_back=0 and a.date_<=date(@p1) and (@p2='' or a.comp_id::text=@p2)",
                 item_id, date, comp_id ?? ""));
