@@ -113,14 +113,14 @@
                     <dx:LayoutItem Caption="الخصم" FieldName="d_amount">
                         <LayoutItemNestedControlCollection>
                             <dx:LayoutItemNestedControlContainer runat="server">
-                                <dx:ASPxSpinEdit ID="discount" runat="server"><ClientSideEvents ValueChanged="function(s, e) { ASPxCallbackPanel1.PerformCallback('2'); }" /></dx:ASPxSpinEdit>
+                                <dx:ASPxSpinEdit ID="discount" runat="server"><ClientSideEvents ValueChanged="function(s, e) { hf_change.Set('cbVal', '1'); ASPxCallbackPanel1.PerformCallback('2'); }" /></dx:ASPxSpinEdit>
                             </dx:LayoutItemNestedControlContainer>
                         </LayoutItemNestedControlCollection>
                     </dx:LayoutItem>
                     <dx:LayoutItem Caption="تكاليف أخرى" FieldName="cost2">
                         <LayoutItemNestedControlCollection>
                             <dx:LayoutItemNestedControlContainer runat="server">
-                                <dx:ASPxSpinEdit ID="cost2" runat="server"><ClientSideEvents ValueChanged="function(s, e) { ASPxCallbackPanel1.PerformCallback('2'); }" /></dx:ASPxSpinEdit>
+                                <dx:ASPxSpinEdit ID="cost2" runat="server"><ClientSideEvents ValueChanged="function(s, e) { hf_change.Set('cbVal', '1'); ASPxCallbackPanel1.PerformCallback('2'); }" /></dx:ASPxSpinEdit>
                             </dx:LayoutItemNestedControlContainer>
                         </LayoutItemNestedControlCollection>
                     </dx:LayoutItem>
@@ -140,7 +140,7 @@
 <dx:ASPxHiddenField ID="hf_opt" runat="server" />
 <dx:ASPxHiddenField ID="hf_tr_id" runat="server" />
 <dx:ASPxHiddenField ID="hf_b_tr_id" runat="server" />
-<dx:ASPxHiddenField ID="hf_change" runat="server" />
+<dx:ASPxHiddenField ID="hf_change" runat="server" ClientInstanceName="hf_change" />
 <dx:ASPxHiddenField ID="h_item_id" runat="server" />
 <dx:ASPxHint ID="ASPxHint1" runat="server" />
 <dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="ASPxGridView1" DataSourceID="SqlDataSource_gv" KeyFieldName="id"
@@ -181,3 +181,5 @@
 <uc:add_item ID="add_item" runat="server" />
 <uc:add_curr_price ID="add_curr_price" runat="server" />
 <uc:add_cash_account ID="add_cash_account" runat="server" />
+<script type="text/javascript" src="../Scripts/item_lookup.js"></script>
+<script type="text/javascript">item_lookup('add_adj.aspx', { curr_name_: '', tr_type_: '<%= Session["tr_type"] %>', branch_id_: '<%= Session["br_id"] %>' });</script>

@@ -200,3 +200,5 @@
 <uc:add_account ID="add_account" runat="server" OnAccountAdded="UserControlChild1_AccountAdded" />
 <uc:add_item ID="add_item" runat="server" />
 <uc:add_curr_price ID="add_curr_price" runat="server" />
+<script type="text/javascript" src="../Scripts/item_lookup.js"></script>
+<script type="text/javascript">item_lookup('add_design.aspx', { curr_name_: '', tr_type_: '<%= Session["tr_type"] %>', branch_id_: '<%= Session["br_id"] %>', b_tr_id: '' });</script>

@@ -157,7 +157,7 @@
                     <dx:LayoutItem Caption="الخصم">
                         <LayoutItemNestedControlCollection>
                             <dx:LayoutItemNestedControlContainer runat="server">
-                                <dx:ASPxSpinEdit ID="discount" runat="server" />
+                                <dx:ASPxSpinEdit ID="discount" runat="server"><ClientSideEvents ValueChanged="function(s, e) { hf_change.Set('cbVal', '1'); ASPxCallbackPanel1.PerformCallback('2'); }" /></dx:ASPxSpinEdit>
                             </dx:LayoutItemNestedControlContainer>
                         </LayoutItemNestedControlCollection>
                     </dx:LayoutItem>
@@ -177,7 +177,7 @@
 <dx:ASPxHiddenField ID="hf_opt" runat="server" />
 <dx:ASPxHiddenField ID="hf_tr_id" runat="server" />
 <dx:ASPxHiddenField ID="hf_b_tr_id" runat="server" />
-<dx:ASPxHiddenField ID="hf_change" runat="server" />
+<dx:ASPxHiddenField ID="hf_change" runat="server" ClientInstanceName="hf_change" />
 <dx:ASPxHiddenField ID="h_item_id" runat="server" />
 <dx:ASPxHiddenField ID="hf_factor" runat="server" />
 <dx:ASPxHint ID="ASPxHint1" runat="server" />
@@ -219,3 +219,5 @@
 </dx:ASPxCallbackPanel>
 <uc:add_account ID="add_account" runat="server" OnAccountAdded="UserControlChild1_AccountAdded" />
 <uc:add_item ID="add_item" runat="server" />
+<script type="text/javascript" src="../Scripts/item_lookup.js"></script>
+<script type="text/javascript">item_lookup('add_manu.aspx', { curr_name_: '', tr_type_: '<%= Session["tr_type"] %>', branch_id_: '<%= Session["br_id"] %>', b_tr_id: '' });</script>
