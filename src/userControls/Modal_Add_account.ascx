@@ -25,3 +25,11 @@
         </dx:PanelContent>
     </PanelCollection>
 </dx:ASPxCallbackPanel>
+<script type="text/javascript">
+    function editor_KeyDown(s, e) {
+        if (e.htmlEvent.keyCode != 13)
+            return;
+        e.htmlEvent.preventDefault();
+        ASPxCallbackPanel2_account.PerformCallback('1');
+    }
+</script>

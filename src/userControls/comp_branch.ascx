@@ -4,7 +4,7 @@
     <InsertParameters><asp:Parameter Name="name" Type="String" /></InsertParameters>
     <UpdateParameters><asp:Parameter Name="name" Type="String" /><asp:Parameter Name="id" Type="Int32" /></UpdateParameters>
 </asp:SqlDataSource>
-<dx:ASPxGridView ID="ASPxGridView1" runat="server" DataSourceID="SqlDataSource1" KeyFieldName="id" OnCellEditorInitialize="ASPxGridView1_CellEditorInitialize" OnHtmlRowCreated="ASPxGridView1_HtmlRowCreated">
+<dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="grid_comp" DataSourceID="SqlDataSource1" KeyFieldName="id" OnCellEditorInitialize="ASPxGridView1_CellEditorInitialize" OnHtmlRowCreated="ASPxGridView1_HtmlRowCreated">
     <Toolbars>
         <dx:GridViewToolbar Name="toolbar">
             <Items>
@@ -53,3 +53,17 @@
         </DetailRow>
     </Templates>
 </dx:ASPxGridView>
+<script type="text/javascript">
+    function editor_KeyDown(s, e) {
+        if (e.htmlEvent.keyCode != 13)
+            return;
+        e.htmlEvent.preventDefault();
+        grid_comp.UpdateEdit();
+    }
+    function editor_KeyDown2(s, e) {
+        if (e.htmlEvent.keyCode != 13)
+            return;
+        e.htmlEvent.preventDefault();
+        window[e.htmlEvent.target.closest('[id$="ASPxGridView2"]').id].UpdateEdit();
+    }
+</script>

@@ -112,6 +112,24 @@ namespace DevExpress.Web
 
         public string ClientName { get { return string.IsNullOrEmpty(ClientInstanceName) ? ClientID : ClientInstanceName; } }
 
+        /// <summary>Keeps the client event handlers between requests, those set in code as well as the markup's.</summary>
+        protected override object SaveViewState()
+        {
+            List<string> events = new List<string>();
+            foreach (KeyValuePair<string, string> handler in clientSideEvents.Handlers) { events.Add(handler.Key); events.Add(handler.Value); }
+            return new Pair(base.SaveViewState(), events.ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            Pair state = (Pair)savedState;
+            base.LoadViewState(state.First);
+            string[] events = (string[])state.Second;
+            for (int i = 0; i < events.Length; i += 2)
+                if (!clientSideEvents.Handlers.ContainsKey(events[i]))
+                    clientSideEvents.Handlers[events[i]] = events[i + 1];
+        }
+
         /// <summary>
         /// Writes the control's client object: its members, its JSProperties as fields, and, when
         /// this request was the control's callback (a postback here), the markup's EndCallback.

@@ -484,6 +484,7 @@ namespace DevExpress.Web
             foreach (ASPxSummaryItem item in totalSummary)
                 writer.Write("<span class=\"summary\" data-tag=\"" + HttpUtility.HtmlAttributeEncode(item.Tag) + "\">" + HttpUtility.HtmlEncode(Convert.ToString(GetTotalSummaryValue(item), System.Globalization.CultureInfo.InvariantCulture)) + "</span> ");
             RenderClientObject(writer, "PerformCallback:function(p){__doPostBack('" + UniqueID + "','cb|'+p);},"
+                + "UpdateEdit:function(){" + PostBackScript("update") + "},"
                 + "SetVisible:function(v){document.getElementById('" + ClientID + "').style.display=v?'':'none';},"
                 + "GetEditValue:function(f){var e=document.getElementsByName('" + UniqueID + "$ed_'+f)[0];return e?e.value:null;}", raised);
         }
