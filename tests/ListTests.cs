@@ -47,7 +47,7 @@ public class ListTests
     [Fact]
     public void Delete_removes_the_users_document_and_its_lines_and_leaves_another_users()
     {
-        var clerk = Site.As("stock_clerk", (7, 0, 1));
+        var clerk = Site.As("stock_clerk", (7, 0, 1), (29, 0, 1));
         Bill(9011, 4, "مستند الموظف", "stock_clerk");
         Bill(9012, 4, "مستند المدير", "admin");
         clerk.Get("pages/report_adj.aspx");
@@ -63,12 +63,19 @@ public class ListTests
         Assert.Equal(1L, Site.Scalar("select count(*) from bills where id=9012"));
         Assert.Equal(1L, Site.Scalar("select count(*) from bill_transactions where bill_id=9012"));
         Assert.Contains("data-key=\"9012\"", clerk.Html);
+
+        // An issue of another user keeps its lines too.
+        Bill(9013, 11, "صرف المدير", "admin");
+        clerk.Get("pages/report_adj2.aspx?t=11");
+        rows = System.Text.RegularExpressions.Regex.Matches(clerk.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+        clerk.Grid("pages/report_adj2.aspx?t=11", "toolbar|Delete", rows.IndexOf("9013"));
+        Assert.Equal(1L, Site.Scalar("select count(*) from bill_transactions where bill_id=9013"));
     }
 
     [Fact]
-    public void A_user_without_delete_permission_gets_no_delete_entry()
+    public void A_user_without_delete_permission_gets_no_delete_entry_and_a_delete_posted_anyway_deletes_nothing()
     {
-        Site.As("viewer", (7, 0, 1));
+        Site.As("viewer", (7, 0, 1), (26, 0, 1), (29, 0, 1));
         Site.Scalar("update user_priv set p_delete=0 where user_id=(select id from users where name='viewer')");
         var viewer = new Site().SignIn("viewer", "pw");
         viewer.Get("pages/report_adj.aspx");
@@ -76,6 +83,17 @@ public class ListTests
         viewer.Grid("pages/report_adj.aspx", "cb|refresh");
         Assert.Contains("<button type=\"button\" name=\"Delete\" style=\"display:none\"", viewer.Html);
         Assert.Contains("<button type=\"button\" name=\"Edit\" onclick", viewer.Html);
+
+        Bill(9041, 4, "تسوية المشاهد", "viewer");
+        Bill(9042, 11, "صرف المشاهد", "viewer");
+        Site.Scalar(@"delete from bills3 where id=9044; insert into bills3(id,tr_type,date_,bill_no2,comp_id,r_user_id) select 9044,41,'2026-12-01',1,1,id from users where name='viewer'");
+        foreach (var (page, id, table) in new[] { ("pages/report_adj.aspx", 9041, "bills"), ("pages/report_adj2.aspx?t=11", 9042, "bills"), ("pages/report_design.aspx?t=41", 9044, "bills3") })
+        {
+            viewer.Get(page);
+            var rows = System.Text.RegularExpressions.Regex.Matches(viewer.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+            viewer.Grid(page, "toolbar|Delete", rows.IndexOf(id.ToString()));
+            Assert.Equal(1L, Site.Scalar("select count(*) from " + table + " where id=@p0", id));
+        }
     }
 
     [Fact]
@@ -96,6 +114,11 @@ public class ListTests
         site.Get("pages/report_adj.aspx");
         site.Grid("pages/report_adj.aspx", "toolbar|Print", rows.IndexOf("9021"));
         Assert.Contains("\"cp_redirect_url\":\"print_adj.aspx\"", site.Html);
+
+        // The design list opened without its type opens the design editor.
+        site.Get("pages/report_design.aspx");
+        site.Grid("pages/report_design.aspx", "toolbar|New");
+        Assert.Equal("/pages/add_design.aspx?t=41", site.Location);
     }
 
     [Fact]

@@ -83,18 +83,22 @@ public partial class userControls_adj2_list : ControlBase
            
 
                 Session["adj2_tr_id"] = "";
-                Response.Redirect("add_adj2.aspx?t="+Request.QueryString["t"].ToString());
+                Response.Redirect("add_adj2.aspx?t=" + (Request.QueryString["t"] ?? "21"));
                 break;
             case "Edit":
 
+                if (ASPxGridView1.FocusedRowIndex < 0)
+                    return;
                 Session["adj2_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
 
-                Response.Redirect("add_adj2.aspx?t=" + Request.QueryString["t"].ToString());
+                Response.Redirect("add_adj2.aspx?t=" + (Request.QueryString["t"] ?? "21"));
                 break;
 
             case "Print":
+                if (ASPxGridView1.FocusedRowIndex < 0)
+                    return;
                 Session["p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
-               Session["tr_type"] = Request.QueryString["t"].ToString();
+               Session["tr_type"] = Request.QueryString["t"] ?? "21";
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_bill.aspx";
                 break;
@@ -108,13 +112,18 @@ public partial class userControls_adj2_list : ControlBase
 
             Session["adj2_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
 
-            DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_adj2.aspx?t=" + Request.QueryString["t"].ToString());
+            DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_adj2.aspx?t=" + (Request.QueryString["t"] ?? "21"));
 
         }
 
     }
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
+        if (!pageDelete)
+        {
+            e.Cancel = true;
+            return;
+        }
         DB.fun fn = define_db();
 
         int tr_type = 0;
@@ -128,7 +137,8 @@ public partial class userControls_adj2_list : ControlBase
 
         string[] query = new string[] { 
         string.Format(@"delete from bill_transactions 
-where bill_id={0}
+where bill_id={0} and bill_id in (select id from bills 
+where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ", args),
                 
         string.Format(@"delete from bills 

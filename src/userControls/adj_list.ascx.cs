@@ -90,6 +90,11 @@ public partial class userControls_adj_list : mohaseb.ControlBase
     }
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
+        if (!pageDelete)
+        {
+            e.Cancel = true;
+            return;
+        }
 
         DB.fun d = define_db();
         object[] paramArray = new object[11];

@@ -61,8 +61,8 @@ public partial class userControls_design_list : mohaseb.ControlBase
 
             case "New":
                 Session["bill3_tr_id"] = "";
-                if (Request.QueryString["t"].ToString().Equals("41"))
-                    Response.Redirect("add_design.aspx?t=" + Request.QueryString["t"].ToString());
+                if ((Request.QueryString["t"] ?? "41").Equals("41"))
+                    Response.Redirect("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
                     Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
                 break;
@@ -70,8 +70,8 @@ public partial class userControls_design_list : mohaseb.ControlBase
                 if (ASPxGridView1.FocusedRowIndex < 0)
                     return;
                 Session["bill3_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
-                if (Request.QueryString["t"].ToString().Equals("41"))
-                    Response.Redirect("add_design.aspx?t=" + Request.QueryString["t"].ToString());
+                if ((Request.QueryString["t"] ?? "41").Equals("41"))
+                    Response.Redirect("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
                     Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
 
@@ -119,8 +119,8 @@ public partial class userControls_design_list : mohaseb.ControlBase
             if (e.Parameters == "1")
             {
                 Session["bill3_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
-                if (Request.QueryString["t"].ToString().Equals("41"))
-                    DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_design.aspx?t=" + Request.QueryString["t"].ToString());
+                if ((Request.QueryString["t"] ?? "41").Equals("41"))
+                    DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
                     DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
             }
@@ -129,6 +129,11 @@ public partial class userControls_design_list : mohaseb.ControlBase
     }
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
+        if (!pageDelete)
+        {
+            e.Cancel = true;
+            return;
+        }
 
         DB.fun d = define_db();
         object[] paramArray = new object[11];
