@@ -78,6 +78,11 @@ public class ProductionTests
         site.Event(order, "ASPxCallbackPanel1", "-500", new Dictionary<string, string> { [site.Field("tr_qty")] = "4" });
         Assert.Equal(new[] { "8", "4" }, Quantities(site));
         Assert.Equal("30", Value(site, "cost_t"));
+
+        // A line's quantity is changed by hand.
+        string line = Regex.Match(site.Html, "ASPxGridView1\\$b(\\d+)\\$qty").Groups[1].Value;
+        site.Event(order, "ASPxGridView1", "batch", new Dictionary<string, string> { [site.Field("ASPxGridView1$b" + line + "$qty")] = "10" });
+        Assert.Equal(10m, Site.Scalar("select qty from items_temp where no_=@p0", int.Parse(line)));
     }
 
     [Fact]

@@ -95,6 +95,11 @@ public class StockEditorTests
         Assert.Equal("/pages/contact_us.aspx", site.Location);
         Assert.Equal(3m, Site.Scalar("select qty from bill_transactions where bill_id=9101"));
 
+        // With the customer box cleared, saving goes as far as the licence too.
+        site.Get(Editor);
+        site.Event(Editor, "ASPxCallbackPanel1", "1", new Dictionary<string, string> { [site.Field("cus_name")] = "" });
+        Assert.Equal("/pages/contact_us.aspx", site.Location);
+
         site.Get(Editor);
         site.Event(Editor, "ASPxCallbackPanel1", "-1");
         Assert.Equal("/pages/contact_us.aspx", site.Location);

@@ -256,6 +256,7 @@ else 0 end )::numeric,2)*f.u_val*f.c_val  as item_qty,h.curr_id,'' remarks,f.uni
         ThreadStart ts = new ThreadStart(get_params);
         Thread th = new Thread(ts);
         th.Start();
+        th.Join();
     }
 
     DataTable dt_param = null;
@@ -882,7 +883,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", myArray);
 ,amount={1},discount_id={14},d_amount={15},tax_amount={13},cost2={23}
 ,cus_id={16},tran_status=2,bill_type=2,
 bill_no2='{3}',remarks='{2}',curr_id={17},br_id={18},
-user_id={10} ,param2='{22}',curr_price={24},curr_mod={25}
+user_id={11} ,param2='{22}',curr_price={24},curr_mod={25}
 where id={21}", myArray);
                 string p_query = string.Format(@"delete from bill_transactions where bill_id={21}", myArray);
                 string f_query = "";
@@ -896,7 +897,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         }
         else
         {
-            myArray[21] = (db.excute_query("select COALESCE(max(id),0) +1  from bills "));
+            myArray[21] = (db.excute_query("select nextval('bills_id_seq')"));
             string query = string.Format(@"insert into bills(id,tr_type,date_,amount,discount_id
 ,d_amount,tax_amount,cus_id,tran_status,bill_type,
 bill_no2,remarks,curr_id,br_id,comp_id,user_id,r_user_id,param2,cost2,curr_price,curr_mod
@@ -980,7 +981,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         string query = string.Format(
             @"delete from bill_transactions 
 where bill_id={0} and  
-exists(select * from bills b where b.id=bill_transactions.bill_id and b.tr_type={6})
+exists(select * from bills b where b.id=bill_transactions.bill_id and b.tr_type={6} and b.comp_id='{10}' and check_user(b.r_user_id,{9}))
 ", myArray);
 
         string query1 = string.Format(@"delete from bills 
@@ -1046,7 +1047,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
                 this.add_currency_price();
                 return;
             }
-            if (!is_number(cus_name.Value.ToString()))
+            if (cus_name.Value != null && !is_number(cus_name.Value.ToString()))
             {
                 if (base.check_cus_exist(cus_name.Text, comp_id) == 0)
                 {
@@ -1482,7 +1483,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 
     protected void amount_Validation(object sender, DevExpress.Web.ValidationEventArgs e)
     {
-        string real_amount = GetTotalSummaryValue().ToString();
+        string real_amount = GetTotalSummaryValue_total().ToString();
         if (real_amount.Length == 0)
         {
             e.IsValid = true;

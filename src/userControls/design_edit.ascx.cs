@@ -144,6 +144,7 @@ public partial class userControls_design_edit : ControlBase
         ThreadStart methodDelegate = new ThreadStart(get_params);
         Thread methodThread = new Thread(methodDelegate);
         methodThread.Start();
+        methodThread.Join();
     }
     private void get_params()
     {
@@ -770,7 +771,7 @@ unit_id={25},base_unit=(select unit_id from items where id={16} and comp_id='{10
 u_val=(select u_val from unit_item where item_id={16} and unit_id={25}),
 item_id={16},tran_status=2,bill_type=2,
 bill_no2='{3}',remarks='{2}',curr_id={17},
-bill_no={20},user_id={10} ,param2='{22}'
+bill_no={20},user_id={11} ,param2='{22}'
 ,cost1={26},cost2={27},cost3={28},cost_t={29},curr_price={30},curr_mod={31}
 where id={21}", values);
 
@@ -788,7 +789,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         }
         else
         {
-            values[21] = db.excute_query("select COALESCE(max(id),0) +1  from bills3 ");
+            values[21] = db.excute_query("select nextval('bills3_id_seq')");
             string sql_insert = string.Format(@"insert into bills3(id,tr_type,date_,amount,tax_amount,item_id,tran_status,
 bill_type,bill_no2,remarks,curr_id,bill_no,comp_id,user_id,r_user_id,param2
 ,qty,unit_id,u_val,base_unit,cost1,cost2,cost3,cost_t,curr_price,curr_mod)
@@ -862,7 +863,8 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
 
         string sql = $@"delete from bill_transactions3 
-where bill_id={values[0]}
+where bill_id={values[0]} and bill_id in (select id from bills3 
+where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_user(r_user_id,{user_id}))
 ";
         string sql_2 = $@"delete from bills3 
 where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_user(r_user_id,{user_id})
@@ -1368,7 +1370,7 @@ protected Double GetTotalSummaryValue_total()
     protected void amount_Validation(object sender, ValidationEventArgs e)
 
     {
-        string result = GetTotalSummaryValue().ToString();
+        string result = GetTotalSummaryValue_total().ToString();
         if (result.Length == 0)
         {
             e.IsValid = true;

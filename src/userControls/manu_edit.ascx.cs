@@ -164,6 +164,7 @@ public partial class userControls_manu_edit : mohaseb.ControlBase
         System.Threading.ThreadStart childref = new System.Threading.ThreadStart(get_params);
         System.Threading.Thread childThread = new System.Threading.Thread(childref);
         childThread.Start();
+        childThread.Join();
     }
 
     private void get_params()
@@ -397,6 +398,8 @@ where bill_id='{0}'  ", sql_text(tr_id_), comp_id_, session_id, user_id_);
         string sql_str2 = db.excute_query(@"select cost_t from bills3 where tr_type=41 and comp_id='" + comp_id_ + @"' and bill_no2='" + sql_text(bill_no2_) + @"'");
         if (sql_str == null )
             sql_str = "1";
+        if (sql_str2 == null)
+            sql_str2 = "0";
 
         double item_factor = db.get_item_u_val(item_id_, unit_name_, comp_id_);
         double order_qty= double.Parse(qty_);
@@ -741,10 +744,10 @@ where no_='{16}' and session_id='{11}' and user_id={10};", o);
         DB.fun db = define_db();
         string sql = "";
         double discount_count = Math.Abs(double.Parse(discount.Text.Length == 0 ? "0" : discount.Text));
-        sql = string.Format(@"update items_temp set  discount_id='" + discount_type.Value + @"',d_val=" +
-                   (discount_type.Value.ToString() == "0" ? "get_disc_value(" + discount_type.Value + ", " + (discount_count) + ", (qty * price * u_val)::numeric)" : "get_disc_value(" + discount_type.Value + ", " + discount_count + "/(select count(*)::numeric from items_temp where session_id='{0}' and user_id={1}), (qty * price * u_val)::numeric)") +
+        sql = string.Format(@"update items_temp set  discount_id=@p0::integer,d_val=" +
+                   (discount_type.Value.ToString() == "0" ? "get_disc_value(@p0::integer, @p1::numeric, (qty * price * u_val)::numeric)" : "get_disc_value(@p0::integer, @p1::numeric/(select count(*)::numeric from items_temp where session_id='{0}' and user_id={1}), (qty * price * u_val)::numeric)") +
                   @"   where session_id='{0}' and user_id={1}", Session["session_id"], user_id);
-        if (db.excute_query_update_del(sql) > 0)
+        if (db.excute_query_update_del(sql, discount_type.Value.ToString(), discount_count) > 0)
             refresh_gv();
         
     }
@@ -815,7 +818,7 @@ unit_id='{25}',base_unit=(select unit_id from items where id='{16}' and comp_id=
 u_val=(select u_val from unit_item where item_id='{16}' and unit_id='{25}'),
 item_id='{16}',tran_status=2,bill_type=2,
 bill_no2='{3}',remarks='{2}',
-bill_no={20},user_id={10} ,param2='{22}'
+bill_no={20},user_id={11} ,param2='{22}'
 ,cost_t='{29}',order_id='{30}',br_id3='{31}'
 ,cost1=(select cost1*'{32}' from bills3 where comp_id={10} and bill_no2='{33}'  and tr_type=41)
 ,cost2=(select cost2*'{32}' from bills3 where comp_id={10} and bill_no2='{33}'  and tr_type=41)
@@ -834,7 +837,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         }
         else
         {
-            o[21] = db.excute_query(@"select COALESCE(max(id),0) +1  from bills3 ");
+            o[21] = db.excute_query(@"select nextval('bills3_id_seq')");
             string s4 = string.Format(@"insert into bills3(id,tr_type,date_,amount,tax_amount,item_id,tran_status,
 bill_type,bill_no2,remarks,bill_no,comp_id,user_id,r_user_id,param2
 ,qty,unit_id,u_val,base_unit,cost_t,order_id,br_id3,cost1,cost2,cost3,curr_id)
@@ -898,7 +901,8 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
 
         string s2 = string.Format(@"delete from bill_transactions3 
-where bill_id='{0}'
+where bill_id='{0}' and bill_id in (select id from bills3 
+where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9}))
 ", o1);
         string s = string.Format(@"delete from bills3 
 where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9})
@@ -1406,7 +1410,7 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
 
     protected void amount_Validation(object sender, ValidationEventArgs e)
     {
-        string summary = GetTotalSummaryValue().ToString();
+        string summary = GetTotalSummaryValue_total().ToString();
         if (summary.Length == 0)
         {
             e.IsValid = true;
