@@ -41,9 +41,16 @@ public partial class _Default : PageBase
         }
     }
 
+    static readonly object update_db_lock = new object();
+
     private void update_db_thread()
     {
-        ThreadStart myThreadDelegate = new ThreadStart(update_db);
+        ThreadStart myThreadDelegate = new ThreadStart(() =>
+        {
+            lock (update_db_lock)
+                try { update_db(); }
+                catch (Exception ex) { Console.Error.WriteLine(ex); }
+        });
         Thread myThread = new Thread(myThreadDelegate);
         myThread.Start();
 

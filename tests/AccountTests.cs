@@ -89,6 +89,11 @@ public class AccountTests
         site.Post("pages/comp_branch.aspx", new Dictionary<string, string> { ["__EVENTTARGET"] = branches, ["__EVENTARGUMENT"] = "toolbar|New" });
         site.Post("pages/comp_branch.aspx", new Dictionary<string, string> { [Editor(site, "name")] = "فرع الاختبار", ["__EVENTTARGET"] = branches, ["__EVENTARGUMENT"] = "update" });
         Assert.Equal(1, Site.Scalar("select is_active from branches where name='فرع الاختبار' and comp_id=1"));
+
+        // The user's own company stays in the session: an item look-up still finds the company's item.
+        Site.Scalar("insert into items(id,name,item_type_id,unit_id,comp_id) values(907,'صنف الشركة',1,1,1) on conflict do nothing");
+        var found = site.Http.PostAsync("pages/add_design.aspx/ProcessRequest_item_id", new StringContent("{\"item_name_\":\"صنف الشركة\"}", System.Text.Encoding.UTF8, "application/json")).Result;
+        Assert.Contains("\"907\"", found.Content.ReadAsStringAsync().Result);
     }
 
     /// <summary>An .xlsx file of one sheet holding the given rows as text.</summary>

@@ -23,8 +23,8 @@
                 SelectCommand="select id, name, is_active from branches where comp_id = @comp_id order by id"
                 InsertCommand="insert into branches(name, comp_id, is_active) values(@name, @comp_id, @is_active)"
                 UpdateCommand="update branches set name = @name, is_active = @is_active where id = @id">
-                <SelectParameters><asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" /></SelectParameters>
-                <InsertParameters><asp:Parameter Name="name" Type="String" /><asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" /><asp:Parameter Name="is_active" Type="Int32" /></InsertParameters>
+                <SelectParameters><asp:SessionParameter Name="comp_id" SessionField="branch_comp_id" Type="Int32" /></SelectParameters>
+                <InsertParameters><asp:Parameter Name="name" Type="String" /><asp:SessionParameter Name="comp_id" SessionField="branch_comp_id" Type="Int32" /><asp:Parameter Name="is_active" Type="Int32" /></InsertParameters>
                 <UpdateParameters><asp:Parameter Name="name" Type="String" /><asp:Parameter Name="is_active" Type="Int32" /><asp:Parameter Name="id" Type="Int32" /></UpdateParameters>
             </asp:SqlDataSource>
             <dx:ASPxGridView ID="ASPxGridView2" runat="server" DataSourceID="SqlDataSource2" KeyFieldName="id" OnBeforePerformDataSelect="detailGrid_DataSelect"

@@ -23,7 +23,7 @@ public partial class userControls_comp_branch : System.Web.UI.UserControl
 
     protected void detailGrid_DataSelect(object sender, EventArgs e)
     {
-        Session["comp_id"] = (sender as DevExpress.Web.ASPxGridView).GetMasterRowKeyValue();
+        Session["branch_comp_id"] = (sender as DevExpress.Web.ASPxGridView).GetMasterRowKeyValue();
     }
     protected void ASPxGridView1_CellEditorInitialize(object sender, DevExpress.Web.ASPxGridViewEditorEventArgs e)
     {

@@ -60,6 +60,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         e.CallbackData = fileName + "|" + fileUrl + "|" + fileSize;
 
         process_data(file_path);
+        File.Delete(file_path);
     }
 
 
@@ -75,43 +76,48 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         Microsoft.Office.Interop.Excel.Workbook ExcelWorkbook;
         if (ex != null)
         {
-            ExcelWorkbook = ex.Workbooks.Open(arBalance_file, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
-            Microsoft.Office.Interop.Excel.Worksheet ExcelWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)ExcelWorkbook.Sheets[1];
-            Microsoft.Office.Interop.Excel.Range ExcelRange = ExcelWorksheet.UsedRange;
-
-
-
-            //Get the Used Rows Count.
-            int i, j;
-            int iRowCnt = ExcelRange.Rows.Count;
-            int iColCnt = ExcelRange.Columns.Count;
-
-
-            DB.fun d = define_db();
-            d.excute_query_update_del("delete from excel_log where user_id=" + user_id);
-            for (j = 2; j <= iRowCnt; j++)
+            try
             {
-                string[] ss = new string[7];
-                ss[3] = "0";
-                ss[4] = "0";
-                ss[6] = user_id;
-                for (i = 1; i <= iColCnt && i <= 6; i++)
+                ExcelWorkbook = ex.Workbooks.Open(arBalance_file, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
+                Microsoft.Office.Interop.Excel.Worksheet ExcelWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)ExcelWorkbook.Sheets[1];
+                Microsoft.Office.Interop.Excel.Range ExcelRange = ExcelWorksheet.UsedRange;
+
+
+
+                //Get the Used Rows Count.
+                int i, j;
+                int iRowCnt = ExcelRange.Rows.Count;
+                int iColCnt = ExcelRange.Columns.Count;
+
+
+                DB.fun d = define_db();
+                d.excute_query_update_del("delete from excel_log where user_id=" + user_id);
+                for (j = 2; j <= iRowCnt; j++)
                 {
-                    Microsoft.Office.Interop.Excel.Range range = ExcelWorksheet.Cells[j, i] as Microsoft.Office.Interop.Excel.Range;
+                    string[] ss = new string[7];
+                    ss[3] = "0";
+                    ss[4] = "0";
+                    ss[6] = user_id;
+                    for (i = 1; i <= iColCnt && i <= 6; i++)
+                    {
+                        Microsoft.Office.Interop.Excel.Range range = ExcelWorksheet.Cells[j, i] as Microsoft.Office.Interop.Excel.Range;
 
-                    string excelrange1 = (range.Value == null ? "" : range.Value.ToString()).Trim();
-                    ss[i - 1] = excelrange1.Replace("'", "''");
+                        string excelrange1 = (range.Value == null ? "" : range.Value.ToString()).Trim();
+                        ss[i - 1] = excelrange1;
+                    }
+                    string sq = "insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values(@p0,"+
+                        "@p1,@p2,@p3,@p4,@p5,@p6::integer)";
+
+                    d.excute_query_update_del(sq, ss[0] ?? "", ss[1] ?? "", ss[2] ?? "", ss[3], ss[4], ss[5] ?? "", ss[6]);
+
                 }
-                string sq = "insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values('{0}',"+
-                    "'{1}','{2}','{3}','{4}','{5}',{6})";
-                string sq1 = string.Format(sq, ss[0], ss[1], ss[2], ss[3], ss[4], ss[5], ss[6]);
 
-                d.excute_query_update_del(sq1);
-
+                ExcelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
             }
-
-            ExcelWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
-            ex.Quit();
+            finally
+            {
+                ex.Quit();
+            }
 
         }
       
