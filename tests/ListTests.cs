@@ -11,6 +11,8 @@ public class ListTests
         Site.Scalar("insert into bill_transactions(bill_id,item_id,qty,qty_pr,cost_price,unit_id,u_val) values(@p0,1,2,2,10,1,1)", id);
     }
 
+    static List<string> Keys(string html) => System.Text.RegularExpressions.Regex.Matches(html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+
     [Fact]
     public void Each_list_shows_the_documents_of_the_users_company()
     {
@@ -51,7 +53,7 @@ public class ListTests
         Bill(9011, 4, "مستند الموظف", "stock_clerk");
         Bill(9012, 4, "مستند المدير", "admin");
         clerk.Get("pages/report_adj.aspx");
-        var rows = System.Text.RegularExpressions.Regex.Matches(clerk.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+        var rows = Keys(clerk.Html);
 
         clerk.Grid("pages/report_adj.aspx", "toolbar|Delete", rows.IndexOf("9011"));
         Assert.Equal(0L, Site.Scalar("select count(*) from bills where id=9011"));
@@ -67,7 +69,7 @@ public class ListTests
         // An issue of another user keeps its lines too.
         Bill(9013, 11, "صرف المدير", "admin");
         clerk.Get("pages/report_adj2.aspx?t=11");
-        rows = System.Text.RegularExpressions.Regex.Matches(clerk.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+        rows = Keys(clerk.Html);
         clerk.Grid("pages/report_adj2.aspx?t=11", "toolbar|Delete", rows.IndexOf("9013"));
         Assert.Equal(1L, Site.Scalar("select count(*) from bill_transactions where bill_id=9013"));
     }
@@ -90,7 +92,7 @@ public class ListTests
         foreach (var (page, id, table) in new[] { ("pages/report_adj.aspx", 9041, "bills"), ("pages/report_adj2.aspx?t=11", 9042, "bills"), ("pages/report_design.aspx?t=41", 9044, "bills3") })
         {
             viewer.Get(page);
-            var rows = System.Text.RegularExpressions.Regex.Matches(viewer.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+            var rows = Keys(viewer.Html);
             viewer.Grid(page, "toolbar|Delete", rows.IndexOf(id.ToString()));
             Assert.Equal(1L, Site.Scalar("select count(*) from " + table + " where id=@p0", id));
         }
@@ -102,7 +104,7 @@ public class ListTests
         Bill(9021, 4, "مستند للتعديل");
         var site = Site.Admin();
         site.Get("pages/report_adj.aspx");
-        var rows = System.Text.RegularExpressions.Regex.Matches(site.Html, "data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value).ToList();
+        var rows = Keys(site.Html);
         site.Grid("pages/report_adj.aspx", "toolbar|Edit", rows.IndexOf("9021"));
         Assert.Equal("/pages/add_adj.aspx", site.Location);
         site.Get("pages/add_adj.aspx");
