@@ -5,7 +5,7 @@ using System.Data;
 public static class DataProvider
 {
     /// <summary>The units of an item (id, name and value in base units), base unit first.</summary>
-    public static IEnumerable GetCities(int item_id)
+    public static IEnumerable GetUnits(int item_id)
     {
         DataTable dt = mohaseb.ControlBase.define_db2().Get_Data(
             "select b.id,b.name,a.u_val::float8 u_val from unit_item a,units b where a.unit_id=b.id and a.item_id=@p0 order by a.u_val,b.id", item_id);

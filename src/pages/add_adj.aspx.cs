@@ -74,6 +74,6 @@ public partial class pages_add_adj : PageBase
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
        
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 }

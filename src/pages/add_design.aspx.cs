@@ -86,6 +86,6 @@ public partial class pages_add_design : PageBase
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
        
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 }

@@ -86,7 +86,7 @@ public partial class pages_add_manu : PageBase
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
        
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
 }

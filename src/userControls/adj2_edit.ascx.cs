@@ -1237,7 +1237,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
 
-        Int32 item_id_current = GetCurrentCountry();
+        Int32 item_id_current = GetCurrentItem();
         string p_array = GetCurrentParam();
         if (item_id_current != -1)
         {
@@ -1270,7 +1270,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         }
     }
 
-    private Int32 GetCurrentCountry()
+    private Int32 GetCurrentItem()
     {
         Object itemValue = null;
         if (h_item_id.TryGet("cbVal", out itemValue))

@@ -1159,12 +1159,12 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
     protected void OnItemsRequestedByFilterCondition(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         ASPxComboBox source_cmb = source as ASPxComboBox;
-        int currentCountry = GetCurrentCountry();
+        int item_id_current = GetCurrentItem();
         string val = GetCurrentParam();
-        if (currentCountry != -1)
+        if (item_id_current != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = currentCountry.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id_current.ToString();
             source_cmb.DataSource = SqlDataSource_units;
             source_cmb.DataBind();
         }
@@ -1190,7 +1190,7 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
             }
         }
     }
-    private int GetCurrentCountry()
+    private int GetCurrentItem()
     {
         object val;
         if (h_item_id.TryGet("cbVal", out val))
@@ -1444,22 +1444,22 @@ protected Double GetTotalSummaryValue_total()
         if (!ASPxGridView1.IsEditing || e.Column.FieldName != "tr_unit") return;
         ASPxComboBox cmb = e.Editor as ASPxComboBox;
 
-        cmb.Callback += new CallbackEventHandlerBase(cmbCity_OnCallback);
+        cmb.Callback += new CallbackEventHandlerBase(cmbUnit_OnCallback);
 
         if (e.KeyValue == DBNull.Value || e.KeyValue == null) return;
         object val = ASPxGridView1.GetRowValuesByKeyValue(e.KeyValue, new string[] { "comp_id" });
         if (val == DBNull.Value) return;
-        int country = (int)val;
-        FillCityCombo(cmb, country);
+        int item_id = (int)val;
+        FillUnitCombo(cmb, item_id);
     }
 
-    protected void FillCityCombo(ASPxComboBox cmb, int country)
+    protected void FillUnitCombo(ASPxComboBox cmb, int item_id)
 
     {
-        if (string.IsNullOrEmpty(country.ToString()))
+        if (string.IsNullOrEmpty(item_id.ToString()))
             return;
 
-        SqlDataSource_branches.SelectParameters["item_id"].DefaultValue = country.ToString();
+        SqlDataSource_branches.SelectParameters["item_id"].DefaultValue = item_id.ToString();
 
         cmb.DataBindItems();
 
@@ -1467,11 +1467,11 @@ protected Double GetTotalSummaryValue_total()
             cmb.SelectedIndex = 0;
     }
 
-    void cmbCity_OnCallback(object source, CallbackEventArgsBase e)
+    void cmbUnit_OnCallback(object source, CallbackEventArgsBase e)
     {
-        int country = -1;
-        Int32.TryParse(e.Parameter, out country);
-        FillCityCombo(source as ASPxComboBox, country);
+        int item_id = -1;
+        Int32.TryParse(e.Parameter, out item_id);
+        FillUnitCombo(source as ASPxComboBox, item_id);
     }
 
     protected void tr_unit_ItemsRequestedByFilterCondition(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
@@ -1483,7 +1483,7 @@ protected Double GetTotalSummaryValue_total()
             int item_id_ =
                 int.Parse(get_item_id(cus_name.Text.ToString(), comp_id.ToString()));
 
-            FillCityCombo(source as ASPxComboBox, item_id_);
+            FillUnitCombo(source as ASPxComboBox, item_id_);
         }
     }
 

@@ -1228,12 +1228,12 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
     {
         
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int country = GetCurrentCountry();
+        int item_id_current = GetCurrentItem();
         string cur_param = GetCurrentParam();
-        if (country != -1)
+        if (item_id_current != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = country.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id_current.ToString();
             comboBox.DataSource = SqlDataSource_units;
             comboBox.DataBind();
 
@@ -1259,7 +1259,7 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         }
     }
 
-    private int GetCurrentCountry()
+    private int GetCurrentItem()
     {
         object val = null;
         if (h_item_id.TryGet("cbVal", out val))
@@ -1477,21 +1477,21 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
 
 
     #region "events"
-    protected void FillCityCombo(ASPxComboBox cmb, int country)
+    protected void FillUnitCombo(ASPxComboBox cmb, int item_id)
     {
-        if (string.IsNullOrEmpty(country.ToString()))
+        if (string.IsNullOrEmpty(item_id.ToString()))
             return;
-        SqlDataSource_branches.SelectParameters["item_id"].DefaultValue = country.ToString();
+        SqlDataSource_branches.SelectParameters["item_id"].DefaultValue = item_id.ToString();
         cmb.DataBindItems();
         if (cmb.Items.Count > 0 && cmb.SelectedIndex == -1)
             cmb.SelectedIndex = 0;
     }
 
-     protected void FillOrdersCombo(ASPxComboBox cmb, int country)
+     protected void FillOrdersCombo(ASPxComboBox cmb, int item_id)
      {
-         if (string.IsNullOrEmpty(country.ToString()))
+         if (string.IsNullOrEmpty(item_id.ToString()))
              return;
-         SqlDataSource_design.SelectParameters["item_id"].DefaultValue = country.ToString();
+         SqlDataSource_design.SelectParameters["item_id"].DefaultValue = item_id.ToString();
          cmb.DataBindItems();
          if (cmb.Items.Count > 0 && cmb.SelectedIndex == -1 && Request.QueryString["r"]==null)
              cmb.SelectedIndex = 0;
@@ -1510,13 +1510,13 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         DB.fun db3 = define_db3();
         if (cus_name.Text != null && cus_name.Text.Length>0)
         {
-            int country = int.Parse(get_item_id(cus_name.Text.ToString(),comp_id.ToString()));
+            int item_id_ = int.Parse(get_item_id(cus_name.Text.ToString(),comp_id.ToString()));
             if (source as ASPxComboBox == order_id)
             {
-                FillOrdersCombo(source as ASPxComboBox, country);
+                FillOrdersCombo(source as ASPxComboBox, item_id_);
             }
             else if (source as ASPxComboBox == tr_unit)
-                FillCityCombo(source as ASPxComboBox, country);
+                FillUnitCombo(source as ASPxComboBox, item_id_);
 
         }
     }
