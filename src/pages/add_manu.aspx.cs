@@ -15,7 +15,7 @@ public partial class pages_add_manu : PageBase
         {
             if (Request.QueryString["t"] != null)
             {
-                if (Request.QueryString["t"].ToString() == "1")
+                if (Request.QueryString["t"] == "1")
                     VerifyPermission(15);
                 else
                     VerifyPermission(16);
@@ -60,7 +60,7 @@ public partial class pages_add_manu : PageBase
         }
 
         double qty_typ_cust = 0;
-        qty_typ_cust = db1.get_item_price(item_id_, curr_name_, int.Parse("2"), is_back_, is_back_ ? b_tr_id : "0", int.Parse("2"), unit_name_);//cust
+        qty_typ_cust = db1.get_item_price(item_id_, curr_name_, 2, is_back_, is_back_ ? b_tr_id : "0", 2, unit_name_);//cust
 
         string[] strret = new string[] { qty_typ2.ToString(), cal_value.ToString(), qty_typ_cust.ToString() };
         return strret;

@@ -11,7 +11,7 @@ public partial class pages_report_adj2 : PageBase
         {
             if (Request.QueryString["t"] != null)
             {
-                if (Request.QueryString["t"].ToString() == "21")
+                if (Request.QueryString["t"] == "21")
                     VerifyPermission(28);
                 else
                     VerifyPermission(29);

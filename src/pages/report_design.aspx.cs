@@ -11,7 +11,7 @@ public partial class pages_report_design : PageBase
         {
             if (Request.QueryString["t"] != null)
             {
-                if (Request.QueryString["t"].ToString() == "41")
+                if (Request.QueryString["t"] == "41")
                     VerifyPermission(26);
                 else
                     VerifyPermission(27);

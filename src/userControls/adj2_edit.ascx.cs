@@ -490,7 +490,7 @@ where bill_id={0}  ",tr_id_,comp_id_,session_id,user_id_);
 
                 cus_name.Value = "";
                 br_name.Value = br_name.Value == null ? int.Parse(br_id) : br_name.Value;
-                if (doc_ref_no.Text.ToString().Length == 0)
+                if (doc_ref_no.Text.Length == 0)
                     doc_ref_no.Focus();
 
                 discount_type.Value = discount_type.Value == null ? "1" : discount_type.Value;
@@ -499,7 +499,7 @@ where bill_id={0}  ",tr_id_,comp_id_,session_id,user_id_);
                 cost2.Text = "";
 
             }
-            if (doc_ref_no.Text.ToString().Length == 0)
+            if (doc_ref_no.Text.Length == 0)
                 doc_ref_no.Focus();
             if (isNew)
             {
@@ -842,7 +842,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", myArray);
         if (!is_sql_number(cus_name.Value) || !is_sql_number(curr.Value)
             || !is_sql_number(br_name.Value) || !is_sql_number(discount_type.Value))
         {
-            ASPxCallbackPanel1.JSProperties["cp_error"] = new Boolean?(true);
+            ASPxCallbackPanel1.JSProperties["cp_error"] = true;
             return;
         }
         bool to_be_updated = hf_opt.Get("cbVal").ToString() == "1" ? false : true;
@@ -921,7 +921,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
         if (v5 > 0)
         {
-            ASPxCallbackPanel1.JSProperties["cp_bill_succ"] = new Boolean?(true);
+            ASPxCallbackPanel1.JSProperties["cp_bill_succ"] = true;
             if (reset)
             {
                 
@@ -947,7 +947,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
         }
         else
-            ASPxCallbackPanel1.JSProperties["cp_error"] = new Boolean?(true);
+            ASPxCallbackPanel1.JSProperties["cp_error"] = true;
 
         if (Context.Items["prevPage"] != null)
             DevExpress.Web.ASPxWebControl.RedirectOnCallback(Context.Items["prevPage"].ToString());
@@ -1011,8 +1011,8 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         if (hf_opt.Get("cbVal").ToString() == "2")
             Session["p_tr_id"] = tr_id.Text;
 
-        ASPxCallbackPanel1.JSProperties["cp_redirect"] = new Boolean?(true);
-        ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = new String(("print_bill.aspx").ToCharArray());
+        ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
+        ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_bill.aspx";
     }
     private void print_bill2()
     {
@@ -1020,8 +1020,8 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         if (hf_opt.Get("cbVal").ToString() == "2")
             Session["p_tr_id"] = tr_id.Text;
 
-        ASPxCallbackPanel1.JSProperties["cp_redirect"] = new Boolean?(true);
-        ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = new String(("print_bill.aspx").ToCharArray());
+        ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
+        ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_bill.aspx";
     }
     protected void ASPxCallbackPanel1_Callback(object sender, CallbackEventArgsBase e)
     {
@@ -1029,20 +1029,20 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         if (e.Parameter.Length <= 0)
             return;
 
-        if (e.Parameter.ToString().Equals("-200"))
+        if (e.Parameter.Equals("-200"))
         {
             hide_controls(true);
             return;
         }
-        else if (e.Parameter.ToString().Equals("-300"))
+        else if (e.Parameter.Equals("-300"))
         {
             reset_fields(false);
             return;
         }
-        else if (e.Parameter.ToString().Equals("1"))
+        else if (e.Parameter.Equals("1"))
         {
             if (curr.Value.ToString() != "0" && base.check_curr_price_exist
-                     (curr.Value.ToString(), date_.Text.ToString()) == 0)
+                     (curr.Value.ToString(), date_.Text) == 0)
             {
                 this.add_currency_price();
                 return;
@@ -1061,17 +1061,17 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             return;
 
         }
-        else if (e.Parameter.ToString().Equals("-1"))
+        else if (e.Parameter.Equals("-1"))
         {
             this.bill_delete();
             return;
         }
-        else if (e.Parameter.ToString().Equals("2"))
+        else if (e.Parameter.Equals("2"))
         {
             this.update_doc_total(false);
             return;
         }
-        else if (e.Parameter.ToString().Equals("3"))
+        else if (e.Parameter.Equals("3"))
         {
             if (hf.Get("cbVal") == null)
             {
@@ -1081,21 +1081,21 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 
             return;
         }
-        else if (e.Parameter.ToString().Equals("4"))
+        else if (e.Parameter.Equals("4"))
         {
             return;
         }
-        else if (e.Parameter.ToString().Equals("5"))
+        else if (e.Parameter.Equals("5"))
         {
             print_bill();
             return;
         }
-        else if (e.Parameter.ToString().Equals("13"))
+        else if (e.Parameter.Equals("13"))
         {
             print_bill2();
             return;
         }
-        else if (e.Parameter.ToString().Equals("6"))
+        else if (e.Parameter.Equals("6"))
         {
             Session["b_tr_id"] = Session["adj2_tr_id"];
             hf_b_tr_id.Set("cbVal", Session["adj2_tr_id"].ToString());
@@ -1104,33 +1104,33 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             item_qty_thread();
             return;
         }
-        else if (e.Parameter.ToString().Equals("7"))
+        else if (e.Parameter.Equals("7"))
         {
 
             item_qty_thread();
             return;
 
         }
-        else if (e.Parameter.ToString().Equals("10"))
+        else if (e.Parameter.Equals("10"))
         {
             ASPxGridView1.UpdateEdit();
 
             return;
         }
-        else if (e.Parameter.ToString().Equals("11"))
+        else if (e.Parameter.Equals("11"))
         {
             if (hf_change.Contains("cbVal") && hf_change.Get("cbVal").ToString() == "1") update_doc_total(false);
             update_reset_amount();
             return;
         }
-        else if (e.Parameter.ToString().Equals("12"))
+        else if (e.Parameter.Equals("12"))
         {
 
             update_reset_amount();
 
             return;
         }
-        else if (e.Parameter.ToString().Equals("14"))
+        else if (e.Parameter.Equals("14"))
         {
             if ((int)curr.Value == 0)
             {
@@ -1147,10 +1147,10 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         }
         else
         {
-            if (!is_number(e.Parameter.ToString())
-                && check_item_exist(e.Parameter.ToString(), comp_id) == 0)
+            if (!is_number(e.Parameter)
+                && check_item_exist(e.Parameter, comp_id) == 0)
             {
-                add_item_screen(e.Parameter.ToString());
+                add_item_screen(e.Parameter);
                 return;
             }
         }
@@ -1200,7 +1200,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         {
             count = insert_row(cmdLine.NewValues);
             if (count > 0)
-                ((ASPxGridView)ASPxGridView1).PageIndex = ((ASPxGridView)ASPxGridView1).PageCount - 1;
+                ASPxGridView1.PageIndex = ASPxGridView1.PageCount - 1;
             gridView.JSProperties["cpHasChnage"] = true;
 
         }
@@ -1302,7 +1302,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     protected void ASPxGridView1_RowValidating(object sender, ASPxDataValidationEventArgs e)
     {
         DB.fun db = define_db();
-        (ASPxGridView1.JSProperties)["cpHasErrors"] = false;
+        ASPxGridView1.JSProperties["cpHasErrors"] = false;
         col_names.Clear();
         col_names.Add("item_id");
         col_names.Add("unit_id");
@@ -1329,9 +1329,9 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         if (!is_number(e.NewValues["item_id"].ToString()))
         {
             e.Errors[ASPxGridView1.Columns["item_id"]] = e.NewValues["item_id"].ToString() + ":Not found";
-            (ASPxGridView1.JSProperties)["cpHasErrors"] = true;
-            (ASPxGridView1.JSProperties)["cpAddAccount"] = true;
-            (ASPxGridView1.JSProperties)["cpCusName"] = e.NewValues["item_id"].ToString();
+            ASPxGridView1.JSProperties["cpHasErrors"] = true;
+            ASPxGridView1.JSProperties["cpAddAccount"] = true;
+            ASPxGridView1.JSProperties["cpCusName"] = e.NewValues["item_id"].ToString();
             return;
         }
         if ((Session["tr_type"] != null && Session["tr_type"].ToString() == "11"))
@@ -1352,7 +1352,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
                 {
 
                     e.Errors[ASPxGridView1.Columns["qty"]] = "الكمية المتاحة : " + qty_c;
-                    (ASPxGridView1.JSProperties)["cpHasErrors"] = true;
+                    ASPxGridView1.JSProperties["cpHasErrors"] = true;
                 }
             }
             if ((Session["tr_type"] != null && Session["tr_type"].ToString() == "11"))
@@ -1362,7 +1362,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
                 {
                     double cost_price_ = 0;
                     double u_val_check = db.get_item_u_val(e.NewValues["item_id"].ToString(), e.NewValues["unit_id"].ToString(), comp_id);
-                    cost_price_ = db.get_item_cost(e.NewValues["item_id"].ToString(), date_.Text.ToString(), comp_id) / u_val_check;
+                    cost_price_ = db.get_item_cost(e.NewValues["item_id"].ToString(), date_.Text, comp_id) / u_val_check;
 
                     double price_ = db.get_currency_price(curr.Value.ToString(), date_.Text);
                     cost_price_ = cost_price_ / price_;
@@ -1519,7 +1519,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         if (e.ButtonIndex == 0 && cus_name.Value != null)
         {
             Session["cus_details_id"] = cus_name.Value.ToString() == "-" ? "0" : cus_name.Value.ToString();
-            Session["cus_details_name"] = cus_name.Text.ToString();
+            Session["cus_details_name"] = cus_name.Text;
 
         }
     }

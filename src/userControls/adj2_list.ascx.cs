@@ -44,7 +44,7 @@ public partial class userControls_adj2_list : ControlBase
     {
         if (Request.QueryString["t"]!= null)
         {
-           if(Request.QueryString["t"].ToString()=="21")
+           if(Request.QueryString["t"]=="21")
             VerifyPermission(28);
             else
                         VerifyPermission(29);

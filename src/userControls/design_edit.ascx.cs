@@ -380,7 +380,7 @@ where bill_id={tr_id_}  ";
                     cost3.Text = "";
 
                 }
-                if (doc_ref_no.Text.ToString().Length == 0)
+                if (doc_ref_no.Text.Length == 0)
                     doc_ref_no.Focus();
 
                 discount_type.Value = discount_type.Value == null ? "1" : discount_type.Value;
@@ -388,7 +388,7 @@ where bill_id={tr_id_}  ";
             }
         }
 
-        if (doc_ref_no.Text.ToString().Length == 0)
+        if (doc_ref_no.Text.Length == 0)
             doc_ref_no.Focus();
         if (isNew)
         {
@@ -477,8 +477,8 @@ where bill_id={tr_id_}  ";
 
         values[0] = sql_number(NewValues["item_id"]);
         values[1] = sql_text(NewValues["unit_id"]);
-        values[2] = (Double)Math.Abs(double.Parse(NewValues["qty"].ToString()));
-        values[3] = (Double)Math.Abs(double.Parse(NewValues["item_price"].ToString()));
+        values[2] = Math.Abs(double.Parse(NewValues["qty"].ToString()));
+        values[3] = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
         values[4] = sql_text(NewValues["remark"]);
         values[5] = sql_number(NewValues["tax_id"]);
         values[6] = NewValues["item_total"];
@@ -523,8 +523,8 @@ get_tax_value({5},{2}*{3}),
         values[0] = sql_number(NewValues["item_id"]);
         values[1] = sql_text(NewValues["unit_id"]);
 
-        values[2] = (Double)Math.Abs(double.Parse(NewValues["qty"].ToString()));
-        values[3] = (Double)Math.Abs(double.Parse(NewValues["item_price"].ToString()));
+        values[2] = Math.Abs(double.Parse(NewValues["qty"].ToString()));
+        values[3] = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
 
         values[4] = sql_text(NewValues["remark"]);
         values[5] = sql_number(NewValues["tax_id"]);
@@ -908,21 +908,21 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
         get_user_info();
         if (e.Parameter.Length > 0)
         {
-            if (e.Parameter.ToString().Equals("-200"))
+            if (e.Parameter.Equals("-200"))
             {
                 hide_controls(true);
                 return;
             }
 
             else
-            if (e.Parameter.ToString().Equals("-300"))
+            if (e.Parameter.Equals("-300"))
             {
                 reset_fields(false);
 
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("-600"))
+            if (e.Parameter.Equals("-600"))
             {
                 if (tr_id.Text.Length <= 0)
                     return;
@@ -932,10 +932,10 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("1"))
+            if (e.Parameter.Equals("1"))
             {
                 // add
-                if (curr.Value.ToString() != "0" && base.check_curr_price_exist(curr.Value.ToString(), date_.Text.ToString()) == 0)
+                if (curr.Value.ToString() != "0" && base.check_curr_price_exist(curr.Value.ToString(), date_.Text) == 0)
                 {
                     add_currency_price();
                     return;
@@ -947,7 +947,7 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                     return;
                 }
 
-                if (check_product_in_details() == true) { 
+                if (check_product_in_details()) { 
                     cus_name.ErrorText = "*Exist in details";
                     cus_name.Text = "";
                     ASPxCallbackPanel1.JSProperties["cp_error"] = true;
@@ -961,7 +961,7 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("-1"))
+            if (e.Parameter.Equals("-1"))
             {
                 // delete
                 bill_delete();
@@ -970,14 +970,14 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("2"))
+            if (e.Parameter.Equals("2"))
             {
                 // refresh gv data
                 update_doc_total(false);
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("3"))
+            if (e.Parameter.Equals("3"))
                 //  new_p_id
             {
                 if (hf.Get("cbVal") == null)
@@ -986,23 +986,23 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                 update_doc_total(false);
             }
             else
-            if (e.Parameter.ToString().Equals("4"))
+            if (e.Parameter.Equals("4"))
             {
                 return;
             }
-            else if (e.Parameter.ToString().Equals("5"))
+            else if (e.Parameter.Equals("5"))
             {
                 print_bill();
                 return;
             }
-            else if (e.Parameter.ToString().Equals("13"))
+            else if (e.Parameter.Equals("13"))
             {
                 print_bill2();
                 return;
             }
 
             else
-            if (e.Parameter.ToString().Equals("6"))
+            if (e.Parameter.Equals("6"))
             {
                 Session["b_tr_id"] = Session["bill3_tr_id"];
                 hf_b_tr_id.Set("cbVal", Session["bill3_tr_id"].ToString());
@@ -1013,32 +1013,32 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                 return;
             }
             else
-            if (e.Parameter.ToString().Equals("7"))
+            if (e.Parameter.Equals("7"))
             {
                 item_qty_thread();
                 return;
 
             }
-            else if (e.Parameter.ToString().Equals("10"))
+            else if (e.Parameter.Equals("10"))
             {
                 ASPxGridView1.UpdateEdit();
 
 
             }
-            else if (e.Parameter.ToString().Equals("11"))
+            else if (e.Parameter.Equals("11"))
             {
                 if (hf_change.Contains("cbVal") && hf_change.Get("cbVal").ToString() == "1")
                     update_doc_total(false);
                 update_reset_amount();
                 return;
             }
-            else if (e.Parameter.ToString().Equals("12"))
+            else if (e.Parameter.Equals("12"))
             {
 
                 update_reset_amount();
                 return;
             }
-            else if (e.Parameter.ToString().Equals("14"))
+            else if (e.Parameter.Equals("14"))
             {
                 if ((int)curr.Value == 0)
                 {
@@ -1053,8 +1053,8 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
                     update_doc_total(false);
                     return;
             }
-            else if (!is_number(e.Parameter.ToString()) && check_item_exist(e.Parameter.ToString(), comp_id) == 0)
-                add_item_screen(e.Parameter.ToString());
+            else if (!is_number(e.Parameter) && check_item_exist(e.Parameter, comp_id) == 0)
+                add_item_screen(e.Parameter);
         }
     }
 
@@ -1388,7 +1388,7 @@ protected Double GetTotalSummaryValue_total()
         {
             e.IsValid = false;
 
-            e.ErrorText = "*" + result.ToString();
+            e.ErrorText = "*" + result;
         }
     }
 
@@ -1416,7 +1416,7 @@ protected Double GetTotalSummaryValue_total()
                                         cus_name.Value.ToString() == "-"
                 ? "0"
                 : cus_name.Value.ToString();
-            Session["cus_details_name"] = cus_name.Text.ToString();
+            Session["cus_details_name"] = cus_name.Text;
         }
 
     }
@@ -1481,7 +1481,7 @@ protected Double GetTotalSummaryValue_total()
         if (cus_name.Text != null && cus_name.Text.Length > 0)
         {
             int item_id_ =
-                int.Parse(get_item_id(cus_name.Text.ToString(), comp_id.ToString()));
+                int.Parse(get_item_id(cus_name.Text, comp_id));
 
             FillUnitCombo(source as ASPxComboBox, item_id_);
         }

@@ -64,7 +64,7 @@ public partial class userControls_design_list : mohaseb.ControlBase
                 if ((Request.QueryString["t"] ?? "41").Equals("41"))
                     Response.Redirect("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
-                    Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
+                    Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"]);
                 break;
             case "Edit":
                 if (ASPxGridView1.FocusedRowIndex < 0)
@@ -73,7 +73,7 @@ public partial class userControls_design_list : mohaseb.ControlBase
                 if ((Request.QueryString["t"] ?? "41").Equals("41"))
                     Response.Redirect("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
-                    Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
+                    Response.Redirect("add_manu.aspx?t=" + Request.QueryString["t"]);
 
 
                 break;
@@ -95,7 +95,7 @@ public partial class userControls_design_list : mohaseb.ControlBase
     {
         if (Request.QueryString["t"] != null)
         {
-            if (Request.QueryString["t"].ToString() == "41")
+            if (Request.QueryString["t"] == "41")
             {
                 VerifyPermission(26);
             }
@@ -122,7 +122,7 @@ public partial class userControls_design_list : mohaseb.ControlBase
                 if ((Request.QueryString["t"] ?? "41").Equals("41"))
                     DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_design.aspx?t=" + (Request.QueryString["t"] ?? "41"));
                 else
-                    DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_manu.aspx?t=" + Request.QueryString["t"].ToString());
+                    DevExpress.Web.ASPxWebControl.RedirectOnCallback("add_manu.aspx?t=" + Request.QueryString["t"]);
             }
         }
 

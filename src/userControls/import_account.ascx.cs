@@ -136,7 +136,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         DB.fun d = define_db();
         if (e.Parameters.Length > 0)
         {
-            if (e.Parameters.ToString().Equals("1"))
+            if (e.Parameters.Equals("1"))
             {
                 if (d.excute_query("select validate_excel_account(" + comp_id + "," + user_id + ")").Equals("0"))
                 {

@@ -152,7 +152,7 @@ public partial class userControls_manu_edit : mohaseb.ControlBase
                    
                }
                if(order_id.Value!=null && cus_name.Value!=null)
-                   get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text.ToString(), tr_unit.Text, tr_qty.Text); 
+                   get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text, tr_unit.Text, tr_qty.Text); 
            }
         }
         if (Session["tr_type"] != null)
@@ -444,7 +444,7 @@ and bb.id=bill_transactions3.bill_id )  ",
         }
         hide_controls(!isNew);
         DB.fun db = define_db();
-        h_comp_id.Text = comp_id.ToString();
+        h_comp_id.Text = comp_id;
         if (isNew)
         {
             date_.Value = date_.Value == null ? DateTime.Now.Date : date_.Value;
@@ -461,13 +461,13 @@ and bb.id=bill_transactions3.bill_id )  ",
                 cost_t.Text = "";
             }
             
-            if (doc_ref_no.Text.ToString().Length == 0)
+            if (doc_ref_no.Text.Length == 0)
                 doc_ref_no.Focus();
 
             discount_type.Value = discount_type.Value == null ? "1" : discount_type.Value;
             discount.Text = "";
         }
-        if (doc_ref_no.Text.ToString().Length == 0)
+        if (doc_ref_no.Text.Length == 0)
             doc_ref_no.Focus();
 
         if (isNew)
@@ -939,17 +939,17 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
         get_user_info();
         if (e.Parameter.Length > 0 )
         {
-            if (e.Parameter.ToString().Equals("-200"))
+            if (e.Parameter.Equals("-200"))
             {
                 hide_controls(true);
                 return;
             }
-            else if (e.Parameter.ToString().Equals("-300"))
+            else if (e.Parameter.Equals("-300"))
             {
                 reset_fields(false);
                 return;
             }
-            else if (e.Parameter.ToString().Equals("1"))
+            else if (e.Parameter.Equals("1"))
             {                
                 if (cus_name.Value == null)
                 {
@@ -967,37 +967,37 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
                       bill_save(true);
                 return;
             }
-            else if (e.Parameter.ToString().Equals("-1"))
+            else if (e.Parameter.Equals("-1"))
             {
                 bill_delete();
                 return;
             }
 
-            else if (e.Parameter.ToString().Equals("2"))
+            else if (e.Parameter.Equals("2"))
             {
                 update_doc_total(false);
                 return;
             }
-            else if (e.Parameter.ToString().Equals("3"))
+            else if (e.Parameter.Equals("3"))
             {
                 if (hf.Get("cbVal") == null)
                     return;
                 update_doc_total(false);
                 return;
             }
-            else if (e.Parameter.ToString().Equals("4"))
+            else if (e.Parameter.Equals("4"))
                 return;
-            else if (e.Parameter.ToString().Equals("5"))
+            else if (e.Parameter.Equals("5"))
             {
                 print_bill();
                 return;
             }
-            else if (e.Parameter.ToString().Equals("13"))
+            else if (e.Parameter.Equals("13"))
             {
                 print_bill2();
                 return;
             }
-            else if (e.Parameter.ToString().Equals("6"))//copy
+            else if (e.Parameter.Equals("6"))//copy
             {
                 Session["b_tr_id"] = Session["bill3_tr_id"];
                 hf_b_tr_id.Set("cbVal", Session["bill3_tr_id"].ToString());
@@ -1005,25 +1005,25 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
                 date_.Value = DateTime.Now.Date;
                 item_qty_thread();
             }
-            else if (e.Parameter.ToString().Equals("7"))
+            else if (e.Parameter.Equals("7"))
             {
                 item_qty_thread();
             }
-            else if (e.Parameter.ToString().Equals("10"))
+            else if (e.Parameter.Equals("10"))
             {               
                 ASPxGridView1.UpdateEdit();
             }
-            else if (e.Parameter.ToString().Equals("11"))
+            else if (e.Parameter.Equals("11"))
             {
                 if (hf_change.Contains("cbVal") && hf_change.Get("cbVal").ToString() == "1")
                     update_doc_total(false);
                 update_reset_amount();
             }
-            else if (e.Parameter.ToString().Equals("12"))
+            else if (e.Parameter.Equals("12"))
             {
                 update_reset_amount();
             }
-            else if (e.Parameter.ToString().Equals("-400"))
+            else if (e.Parameter.Equals("-400"))
             {
                 if (order_id.Value != null)
                 {
@@ -1034,21 +1034,21 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
                 }
                 if (order_id.Value != null && cus_name.Value != null)
                 {
-                    get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text.ToString(), tr_unit.Text, tr_qty.Text); 
+                    get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text, tr_unit.Text, tr_qty.Text); 
                 }
                 else
                     reset_table();
             }
-            else if (e.Parameter.ToString().Equals("-500"))
+            else if (e.Parameter.Equals("-500"))
             {
                 if (order_id.Value != null && cus_name.Value!= null)
                 {
-                    get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text.ToString(), tr_unit.Text, tr_qty.Text); 
+                    get_temp_TRS2(Session["session_id"].ToString(), comp_id, user_id, cus_name.Value.ToString(), order_id.Text, tr_unit.Text, tr_qty.Text); 
                 }
                 else
                     reset_table();
             }
-            else if (e.Parameter.ToString().Equals("-600"))//start
+            else if (e.Parameter.Equals("-600"))//start
             {
                 Session["bill3_tr_id"] = tr_id.Text;
                 DB.fun db3 = define_db3();
@@ -1076,7 +1076,7 @@ where id='{0}' and comp_id='{10}'  and tr_type='{6}' and check_user(r_user_id,{9
                     refresh_form_layout();                
                 }     
             }
-            else if (e.Parameter.ToString().Equals("-700"))//finish
+            else if (e.Parameter.Equals("-700"))//finish
             {
                  DB.fun db3 = define_db3();
 string s = string.Format(@"update bills3 set status=2 where status=1 and tr_type=42 and comp_id={0} and id='{1}'  ",
@@ -1089,7 +1089,7 @@ comp_id, sql_text(tr_id.Text));
 refresh_form_layout(); 
 
             }
-            else if (e.Parameter.ToString().Equals("-800"))//insert
+            else if (e.Parameter.Equals("-800"))//insert
             {
                  DB.fun db3 = define_db3();
                  string s = string.Format(@"update bills3 set qty_t='{2}',qty_p=qty_p+'{2}' where tr_type=42 and status=2 and comp_id={0} and id='{1}'  and qty-qty_p>='{2}'::real  ",
@@ -1106,11 +1106,11 @@ comp_id, sql_text(tr_id.Text));
 
 
             }
-            else if (!is_number(e.Parameter.ToString()))
+            else if (!is_number(e.Parameter))
             {
-                if (check_item_exist(e.Parameter.ToString(), comp_id) == 0)
+                if (check_item_exist(e.Parameter, comp_id) == 0)
                 {
-                    add_item_screen(e.Parameter.ToString());
+                    add_item_screen(e.Parameter);
                 }
             }
         }
@@ -1366,11 +1366,11 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         if (sum_val[0] != "0")
             result = result + "= " + format_number(double.Parse(sum_val[1]) < 0 ? double.Parse(sum_val[0]) - Math.Abs(double.Parse(sum_val[1])) : double.Parse(sum_val[0]));
         if (sum_val[1] != "0")
-            result += "\n" + Resources.Resource.tax.ToString() + "=   " + format_number(Math.Abs(double.Parse(sum_val[1])));
+            result += "\n" + Resources.Resource.tax + "=   " + format_number(Math.Abs(double.Parse(sum_val[1])));
         if (sum_val[2] != "0")
-            result += "\n" + Resources.Resource.discount.ToString() + "   =  " + format_number(Math.Round(double.Parse(sum_val[2])));
+            result += "\n" + Resources.Resource.discount + "   =  " + format_number(Math.Round(double.Parse(sum_val[2])));
         if (sum_val[3] != "0")
-            result += "\n" + Resources.Resource.other_cost.ToString() + "   =  " + format_number(Math.Round(double.Parse(sum_val[3])));
+            result += "\n" + Resources.Resource.other_cost + "   =  " + format_number(Math.Round(double.Parse(sum_val[3])));
 
         result += "\n" + Resources.Resource.net + "  =  " + format_number((double.Parse(sum_val[1]) < 0 ? double.Parse(sum_val[0]) - Math.Abs(double.Parse(sum_val[1])) : double.Parse(sum_val[0])) + Math.Abs(double.Parse(sum_val[1]))
             - Math.Round(double.Parse(sum_val[2])) + Math.Round((double.Parse(sum_val[3]))));            
@@ -1454,7 +1454,7 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         if (e.ButtonIndex == 0 && cus_name.Value != null)
         {
             Session["cus_details_id"] = (cus_name.Value.ToString() == "-" ? "0" : cus_name.Value.ToString());
-            Session["cus_details_name"] = cus_name.Text.ToString();
+            Session["cus_details_name"] = cus_name.Text;
         }
     }
 
@@ -1510,7 +1510,7 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         DB.fun db3 = define_db3();
         if (cus_name.Text != null && cus_name.Text.Length>0)
         {
-            int item_id_ = int.Parse(get_item_id(cus_name.Text.ToString(),comp_id.ToString()));
+            int item_id_ = int.Parse(get_item_id(cus_name.Text,comp_id));
             if (source as ASPxComboBox == order_id)
             {
                 FillOrdersCombo(source as ASPxComboBox, item_id_);
