@@ -12,12 +12,12 @@ public partial class pages_report_adj2 : PageBase
             if (Request.QueryString["t"] != null)
             {
                 if (Request.QueryString["t"] == "21")
-                    VerifyPermission(28);
+                    VerifyPermission((int)PagesEnum.bills_in);
                 else
-                    VerifyPermission(29);
+                    VerifyPermission((int)PagesEnum.bills_out);
             }
             else
-                VerifyPermission(28);
+                VerifyPermission((int)PagesEnum.bills_in);
             
             if (!pageView)
             {

@@ -45,12 +45,12 @@ public partial class userControls_adj2_list : ControlBase
         if (Request.QueryString["t"]!= null)
         {
            if(Request.QueryString["t"]=="21")
-            VerifyPermission(28);
+            VerifyPermission((int)PagesEnum.bills_in);
             else
-                        VerifyPermission(29);
+                        VerifyPermission((int)PagesEnum.bills_out);
          }
         else
-            VerifyPermission(28);
+            VerifyPermission((int)PagesEnum.bills_in);
 
     }
 
