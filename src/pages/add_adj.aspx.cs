@@ -36,7 +36,7 @@ public partial class pages_add_adj : PageBase
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_)
     {
         DB.fun db1 = mohaseb.ControlBase.define_db2();
-        double qty_typ2 = db1.get_item_cost(item_id_);//price
+        double item_price = db1.get_item_cost(item_id_);
         double cal_value = 0;
         long item_id_num;
         long.TryParse(item_id_, out item_id_num);
@@ -50,8 +50,7 @@ public partial class pages_add_adj : PageBase
                 cal_value = double.Parse(rows[0]["item_qty"].ToString()) / qty_ration;
         }
 
-        string[] strret = new string[] { qty_typ2.ToString(), cal_value.ToString() };
-        return strret;
+        return new string[] { item_price.ToString(), cal_value.ToString() };
 
     }
 
@@ -64,10 +63,7 @@ public partial class pages_add_adj : PageBase
             return null;
 
         DB.fun db = mohaseb.ControlBase.define_db2();
-        string[] str1 = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
-        if (str1 == null)
-            return null;
-             return str1;
+        return db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
     }
 
     [System.Web.Services.WebMethod]

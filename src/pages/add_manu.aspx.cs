@@ -45,7 +45,7 @@ public partial class pages_add_manu : PageBase
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_,string b_tr_id)
     {
         DB.fun db1 = mohaseb.ControlBase.define_db2();
-        double qty_typ2 = db1.get_item_price(item_id_, curr_name_, int.Parse(tr_type_), is_back_, is_back_ ? b_tr_id : "0", int.Parse(tr_type_), unit_name_);//price
+        double item_price = db1.get_item_price(item_id_, curr_name_, int.Parse(tr_type_), is_back_, is_back_ ? b_tr_id : "0", int.Parse(tr_type_), unit_name_);
         double cal_value = 0;
         long item_id_num;
         long.TryParse(item_id_, out item_id_num);
@@ -59,11 +59,9 @@ public partial class pages_add_manu : PageBase
                 cal_value = double.Parse(rows[0]["item_qty"].ToString()) / qty_ration;
         }
 
-        double qty_typ_cust = 0;
-        qty_typ_cust = db1.get_item_price(item_id_, curr_name_, 2, is_back_, is_back_ ? b_tr_id : "0", 2, unit_name_);//cust
+        double cust_price = db1.get_item_price(item_id_, curr_name_, 2, is_back_, is_back_ ? b_tr_id : "0", 2, unit_name_);
 
-        string[] strret = new string[] { qty_typ2.ToString(), cal_value.ToString(), qty_typ_cust.ToString() };
-        return strret;
+        return new string[] { item_price.ToString(), cal_value.ToString(), cust_price.ToString() };
 
     }
 
@@ -76,10 +74,7 @@ public partial class pages_add_manu : PageBase
             return null;
 
         DB.fun db = mohaseb.ControlBase.define_db2();
-        string[] str1 = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
-        if (str1 == null)
-            return null;
-             return str1;
+        return db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
     }
 
     [System.Web.Services.WebMethod]

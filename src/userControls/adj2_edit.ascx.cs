@@ -351,7 +351,7 @@ else 0 end )::numeric,2)*f.u_val*f.c_val  as item_qty,h.curr_id,'' remarks,f.uni
         if (Session["adj2_tr_id"] != null &&
               Session["adj2_tr_id"].ToString() != "")
         {
-            int tr_id = int.Parse( Session["adj2_tr_id"].ToString());
+            int.Parse(Session["adj2_tr_id"].ToString());
              
         }
     }
@@ -1258,11 +1258,11 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
                 {
                     DB.fun db = define_db();
                     Session["b_tr_id"] = "0";
-                    double p__ = db.get_item_price(p_array2[1], "0", int.Parse(Session["tr_type"].ToString()), false, Session["r_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), p_array2[2]);
-                    double u__ = 10;
-                    comboBox.JSProperties["cpPrice"] = p__;
-                    comboBox.JSProperties["cpQty"] = u__;
-                    ASPxHint1.Content = u__.ToString();
+                    double item_price = db.get_item_price(p_array2[1], "0", int.Parse(Session["tr_type"].ToString()), false, Session["r_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), p_array2[2]);
+                    double item_qty = 10;
+                    comboBox.JSProperties["cpPrice"] = item_price;
+                    comboBox.JSProperties["cpQty"] = item_qty;
+                    ASPxHint1.Content = item_qty.ToString();
                     ASPxHint1.TargetSelector = "qty";
 
                 }

@@ -1061,7 +1061,6 @@ where id={values[0]} and comp_id='{comp_id}'  and tr_type={values[6]} and check_
     private bool check_product_in_details()
     {
 
-        bool return_value = false;
         int product_count = 0;
         DB.fun db2 = define_db3();
         string sql =
@@ -1072,7 +1071,7 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
 
         if (product_count > 0)
             return true;
-        return return_value;
+        return false;
 
     }
 
@@ -1177,15 +1176,15 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
 
                 DB.fun db = define_db();
                 Session["b_tr_id"] = "0";
-                double price =
+                double item_price =
                     db.get_item_price(value_s[1],
                         "0", int.Parse(Session["tr_type"].ToString()), false, Session["r_tr_id"].ToString(),
                         int.Parse(Session["tr_type"].ToString()), value_s[2]);
-                double total = 10;
+                double item_qty = 10;
 
-                source_cmb.JSProperties["cpPrice"] = price;
-                source_cmb.JSProperties["cpQty"] = total;
-                ASPxHint1.Content = total.ToString();
+                source_cmb.JSProperties["cpPrice"] = item_price;
+                source_cmb.JSProperties["cpQty"] = item_qty;
+                ASPxHint1.Content = item_qty.ToString();
                 ASPxHint1.TargetSelector = "qty";
             }
         }
@@ -1235,7 +1234,7 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
         col_names.Add("qty");
         col_names.Add("item_price");
 
-        bool isOk = true;
+        bool isValid = true;
         foreach (GridViewColumn column in ASPxGridView1.Columns)
         {
             GridViewDataColumn dataColumn = column as GridViewDataColumn;
@@ -1244,10 +1243,10 @@ from items_temp where check_user(user_id,{user_id}) and session_id='{Session["se
             if (col_names.Contains(dataColumn.FieldName) && e.NewValues[dataColumn.FieldName] == null)
             {
                 e.Errors[dataColumn] = "*Required";
-                isOk = false;
+                isValid = false;
             }
         }
-        if (!isOk) return;
+        if (!isValid) return;
         if (e.NewValues["item_id"] == null ||
             e.NewValues["unit_id"] == null
             )

@@ -70,7 +70,6 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         comp_id = Session["comp_id"].ToString();
         user_id = Session["user_id"].ToString();
 
-        string arBalance_file = file_name;
         Microsoft.Office.Interop.Excel.Application ex;
         ex = new Microsoft.Office.Interop.Excel.Application();
         Microsoft.Office.Interop.Excel.Workbook ExcelWorkbook;
@@ -78,7 +77,7 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
         {
             try
             {
-                ExcelWorkbook = ex.Workbooks.Open(arBalance_file, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
+                ExcelWorkbook = ex.Workbooks.Open(file_name, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
                 Microsoft.Office.Interop.Excel.Worksheet ExcelWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)ExcelWorkbook.Sheets[1];
                 Microsoft.Office.Interop.Excel.Range ExcelRange = ExcelWorksheet.UsedRange;
 

@@ -245,7 +245,7 @@ public partial class userControls_manu_edit : mohaseb.ControlBase
         db.recreate_items_calc();
         if (Session["bill3_tr_id"] != null && Session["bill3_tr_id"].ToString() != "")
         {
-            int s = int.Parse(Session["bill3_tr_id"].ToString());
+            int.Parse(Session["bill3_tr_id"].ToString());
         }
     }
 
@@ -1141,7 +1141,6 @@ and h.comp_id='{2}'
 
     private  bool check_product_in_details()
     {
-        bool result = false;
         DB.fun db3 = define_db3();
         string s = string.Format(@"select count(*)
 from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='{2}' ",user_id,
@@ -1151,14 +1150,14 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
             return true;
 
       
-        return result;
+        return false;
     }
 
     private void update_reset_amount()
     {
         if (cost_t.Text.Length == 0)
             return;
-        double recieved = Math.Abs(double.Parse(GetTotalSummaryValue_total().ToString()));     
+        GetTotalSummaryValue_total();
 
     }
 
@@ -1303,7 +1302,7 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
         col_names.Add("item_price");
 
 
-        bool testvar = true;
+        bool isValid = true;
 
         foreach (GridViewColumn column in ASPxGridView1.Columns)
         {
@@ -1312,10 +1311,10 @@ from items_temp where check_user(user_id,{0}) and session_id='{1}' and item_id='
             if (col_names.Contains(dataColumn.FieldName) && e.NewValues[dataColumn.FieldName] == null)
             {
                 e.Errors[dataColumn] = "*Required";
-                testvar = false;
+                isValid = false;
             }
         }
-        if (!testvar)
+        if (!isValid)
             return;
         if (e.NewValues["item_id"] == null || e.NewValues["unit_id"] == null)
             return;
