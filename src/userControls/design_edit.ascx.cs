@@ -702,7 +702,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", values);
         DB.fun db = define_db();
         string sql = "";
 
-        Double dic1 =
+        Double other_cost_amount =
             Math.Abs(double.Parse(cost2.Text.Length == 0 ? "0" : cost2.Text));
 
         sql = string.Format(

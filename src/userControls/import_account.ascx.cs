@@ -93,21 +93,21 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase
                 d.excute_query_update_del("delete from excel_log where user_id=" + user_id);
                 for (j = 2; j <= iRowCnt; j++)
                 {
-                    string[] ss = new string[7];
-                    ss[3] = "0";
-                    ss[4] = "0";
-                    ss[6] = user_id;
+                    string[] cells = new string[7];
+                    cells[3] = "0";
+                    cells[4] = "0";
+                    cells[6] = user_id;
                     for (i = 1; i <= iColCnt && i <= 6; i++)
                     {
                         Microsoft.Office.Interop.Excel.Range range = ExcelWorksheet.Cells[j, i] as Microsoft.Office.Interop.Excel.Range;
 
-                        string excelrange1 = (range.Value == null ? "" : range.Value.ToString()).Trim();
-                        ss[i - 1] = excelrange1;
+                        string cell_text = (range.Value == null ? "" : range.Value.ToString()).Trim();
+                        cells[i - 1] = cell_text;
                     }
                     string sq = "insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values(@p0,"+
                         "@p1,@p2,@p3,@p4,@p5,@p6::integer)";
 
-                    d.excute_query_update_del(sq, ss[0] ?? "", ss[1] ?? "", ss[2] ?? "", ss[3], ss[4], ss[5] ?? "", ss[6]);
+                    d.excute_query_update_del(sq, cells[0] ?? "", cells[1] ?? "", cells[2] ?? "", cells[3], cells[4], cells[5] ?? "", cells[6]);
 
                 }
 
